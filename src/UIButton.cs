@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Game.Views;
 
 
 public class UIButton : UnityEngine.UI.Button
