@@ -19,7 +19,7 @@ public abstract class AdProviderBase
     protected bool m_isShowingInterstitial                  = false;
 
     protected bool m_debug                                  = false;
-    protected TorlavanAdManager m_manager                  = null;
+    protected ProtostarAdManager m_manager                 = null;
     
     protected abstract void PlatformShowInterstitial();
     public abstract void DisableAds();
@@ -68,7 +68,7 @@ public abstract class AdProviderBase
         }
     }
 
-    public virtual void Init(TorlavanAdManager man)
+    public virtual void Init(ProtostarAdManager man)
     {
         m_manager = man;
     }

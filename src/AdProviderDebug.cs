@@ -39,7 +39,7 @@ public class AdProviderDebug : AdProviderBase
         base.UpdateService();
     }
 
-    public override void Init(TorlavanAdManager man)
+    public override void Init(ProtostarAdManager man)
     {
         base.Init(man);
     }

@@ -21,7 +21,7 @@ public class AdProviderHeyZap : AdProviderBase
         HeyzapAds.showMediationTestSuite();
     }
 
-    public override void Init(TorlavanAdManager man)
+    public override void Init(ProtostarAdManager man)
     {
         base.Init(man);
 

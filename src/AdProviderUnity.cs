@@ -18,7 +18,7 @@ public class AdProviderUnity : AdProviderBase
         return Advertisement.isSupported;
     }
 
-    public override void Init(TorlavanAdManager man)
+    public override void Init(ProtostarAdManager man)
     {
         base.Init(man);
 

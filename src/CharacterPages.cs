@@ -74,7 +74,7 @@ public class CharacterPages : MonoBehaviour
                 m_node.Transform.SetParent(m_parent);
                 // Alternates sorting by slot index so neighbouring staggered characters overlap
                 // consistently.
-                m_node.SetSorting(m_slotIndex.IsOdd() ? GrabNode.SetSortingType.UNFLIP : GrabNode.SetSortingType.FLIP);
+                m_node.SetSorting(m_slotIndex.IsOdd() ? GrabNode.SetSortingType.ODD : GrabNode.SetSortingType.EVEN);
             }
 
             // The free slot is left empty for the character arriving from gameplay, and the

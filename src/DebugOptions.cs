@@ -30,7 +30,13 @@ public class DebugOptions : MonoBehaviour {
 
   public bool m_disableSmartChunkSelection = false;
 
-  public int m_mirroringOverride;
+  public enum MirrorOverride {
+    DEFAULT,
+    MIRRORED,
+    UNMIRRORED
+  }
+
+  public MirrorOverride m_mirroringOverride;
 
   public bool m_debugTestDailyRollover = false;
 

@@ -109,8 +109,8 @@ public class Game : MonoBehaviour
         EasterEggCode eggCode = null;
         advance = false;
 
-        if (c.Template.Id == "jules") { eggCode = m_codeMatt; }
-        else if (c.Template.Id == "noor") { eggCode = m_codeDean; }
+        if (c.Template.Id == CharacterDefines.MATT) { eggCode = m_codeMatt; }
+        else if (c.Template.Id == CharacterDefines.DEAN) { eggCode = m_codeDean; }
 
         if (eggCode.NotNull())
         {
@@ -132,8 +132,8 @@ public class Game : MonoBehaviour
 
     public bool TestCodeComplete(string tpl)
     {
-        if (tpl == "jules") { return m_codeMatt.IsComplete(); }
-        else if (tpl == "noor") { return m_codeDean.IsComplete(); }        
+        if (tpl == CharacterDefines.MATT) { return m_codeMatt.IsComplete(); }
+        else if (tpl == CharacterDefines.DEAN) { return m_codeDean.IsComplete(); }        
         return false;
     }
 

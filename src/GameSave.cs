@@ -141,6 +141,7 @@ public class GameSave
         UNREQUESTED,
         ACCEPTED,
         DECLINED_NEVER_REQUESTED,
-        DECLINED_REQUESTED
+        DECLINED_REQUESTED,
+        UNSUPPORTED
     }
 }

@@ -266,7 +266,7 @@ public class GrabNode : EntityTemplated<GrabNodeTemplate>
 		{
 			if (!IsGrabbed)
 			{
-				option = (MoveTimer > 0f)? MoveOption.PAUSED: MoveOption.NONE;
+				option = MoveOption.NONE;
 			}
 			else if ((Template.m_moveTimeLimit > 0f) && (MoveTimer > Template.m_moveTimeLimit))
 			{

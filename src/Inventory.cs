@@ -316,7 +316,7 @@ public class Inventory : MonoBehaviour
 			m_unlockedCharacters.Add(p);
 			if (Game.GameServices.NotNull())
 			{
-				Game.GameServices.SubmitScore(m_unlockedCharacters.Count, Scoreboard.GetLeaderboardIdCharacters());
+				Game.GameServices.SubmitScore(m_unlockedCharacters.Count, Scoreboard.GetLeaderboardIdCharacters(), true);
 			}
 			Game.Instance.SaveData();
 			return true;
@@ -361,7 +361,7 @@ public class Inventory : MonoBehaviour
 	/// <summary>
 	/// The callback runs only on success. When the player cannot afford it, nothing is called.
 	/// </summary>
-	public void SpendCoins(int coins, System.Action<bool> completeCallback)
+	public void SpendCoins(int coins, System.Action<bool> completeCallback = null)
 	{
 		 if(CanAfford(coins))
 		 {

@@ -54,14 +54,14 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns -1 in ONCE progress mode, and a debug override takes priority when it is zero or
+    /// Returns -1 in ENDLESS progress mode, and a debug override takes priority when it is zero or
     /// more.
     /// </summary>
     public int LevelProgress
     {// This is the level number.  You can use this to determine what level the player is on and increase difficulty by level.  The value starts at zero.
         get
         {
-            if (Game.Instance.ProgressMode == Game.ProgressModes.ONCE)
+            if (Game.Instance.ProgressMode == Game.LevelProgressMode.ENDLESS)
             {
                 return -1;
             }

@@ -171,7 +171,7 @@ public class LevelPrizeSpinner : EntityTemplated<LevelPrizeSpinnerTemplate>
     {
         // While the player holds a node the wheel stops following its track, so it does not slide
         // away from the player.
-        UpdateLevelEntity(m_playerNode == null ? LevelEntity.MoveOption.TRACK : LevelEntity.MoveOption.NONE);
+        UpdateLevelEntity(m_playerNode == null ? LevelEntity.MoveOption.NORMAL : LevelEntity.MoveOption.NONE);
         UpdateSpinnerSound();
     }
 

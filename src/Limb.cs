@@ -88,7 +88,7 @@ public class Limb : MonoBehaviour
             limbTemplate.Sprite.ApplyTo(m_transformSprite, false);
             m_baseSpriteLocalPos = m_transformSprite.localPosition;
 
-            if (m_template.m_motionType == CharacterTemplateLimb.MotionType.LAZY)
+            if (m_template.m_motionType == CharacterTemplateLimb.MotionType.PHYSICS)
             {
                 m_rigidbody.gameObject.SetActive(true);
             }
@@ -175,7 +175,7 @@ public class Limb : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (m_template.m_motionType == CharacterTemplateLimb.MotionType.LAZY)
+        if (m_template.m_motionType == CharacterTemplateLimb.MotionType.PHYSICS)
         {
             m_transformSprite.SetAbsoluteRotZ(GetAngleToBody());
         }

@@ -228,7 +228,7 @@ public class OfferManager : MonoBehaviour
 
     public bool IsPrizeWheelTime()
     {
-        if (Game.Save.FirstTimeEvents.IsTutorialEventRegistered(XMLTags.FIRST_PRIZE_WHEEL.str))
+        if (Game.Save.FirstTimeEvents.IsTutorialEventRegistered(HintDefines.FIRST_PRIZE_WHEEL))
         {
             if (GetTimeTillRolloverPrizeWheel().TotalSeconds <= 0)
             {
@@ -568,7 +568,7 @@ public class OfferManager : MonoBehaviour
     public void RegisterPrizeWheelPlayed()
     {
         m_lastRefreshTimes[(int)IntervalType.PRIZE_WHEEL] = System.DateTime.Now;
-        Game.Save.FirstTimeEvents.RegisterTutorialEvent(XMLTags.FIRST_PRIZE_WHEEL.str);
+        Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
         Game.Save.SetStringValue(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME, m_lastRefreshTimes[(int)IntervalType.PRIZE_WHEEL].ToString());
     }
 
@@ -646,13 +646,13 @@ public class OfferManager : MonoBehaviour
         {
             Game.Inventory.UnlockCharacter(chara);
 
-            CharacterTemplate template = Game.Entities.GetTemplate<CharacterTemplate>(CharacterTemplate.TEMPLATE_GROUP, chara);
+            CharacterTemplate template = Game.Entities.GetTemplate<CharacterTemplate>(EntityDefines.CHARACTER, chara);
             if (template.NotNull())
             {
                 CharacterSet characterSet = Game.Inventory.GetCharacterSet(template.m_characterSet);
                 if (characterSet.NotNull() && characterSet.NumUnlockedCharacters() >= characterSet.GetNumCharacters())
                 {
-                    Game.GameServices.ReportAchievement(XMLTags.ACHIEVEMENT_ALL_CHARACTERS_UNLOCKED.str);
+                    Game.GameServices.ReportAchievement(GooglePlayAchievementIds.COLLECT_COMPLETE_SET);
                 }
             }
 
@@ -981,7 +981,7 @@ public class OfferManager : MonoBehaviour
             {
                 if (m_dailyWinnableCharactersNext[i].NotNullOrEmpty())
                 {
-                    CharacterTemplate template = Game.Entities.GetTemplate<CharacterTemplate>(CharacterTemplate.TEMPLATE_GROUP, m_dailyWinnableCharactersNext[i]);
+                    CharacterTemplate template = Game.Entities.GetTemplate<CharacterTemplate>(EntityDefines.CHARACTER, m_dailyWinnableCharactersNext[i]);
                     if (template.NotNull())
                     {
                         counter--;
@@ -1196,7 +1196,7 @@ public class OfferManager : MonoBehaviour
             // has been played.
             if (m_currentOffer == null && Game.Session.Score.Distance > 40)
             {
-                if (Game.Save.FirstTimeEvents.IsTutorialEventRegistered(XMLTags.FIRST_PRIZE_WHEEL.str) && m_endSessionOffers.Count > 0)
+                if (Game.Save.FirstTimeEvents.IsTutorialEventRegistered(HintDefines.FIRST_PRIZE_WHEEL) && m_endSessionOffers.Count > 0)
                 {
                     for (int i = 0; i < m_endSessionOffers.Count; i++)
                     {

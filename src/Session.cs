@@ -418,7 +418,7 @@ public class Session
         // RewardSecondChance.
         m_reviveNode = Game.Level.GetReviveNode(c.Position);
 
-        if (Game.Instance.ProgressMode == Game.LevelProgressMode.ACCUM_XP)
+        if (Game.Instance.ProgressMode == Game.LevelProgressMode.ENDLESS)
         {
             Score.Submit();
             if (Score.Distance > 300) {
@@ -561,6 +561,10 @@ public class Session
             {
                 Game.MusicManager.PlayMusic("songMain");
                 StartSession();
+            }
+            else if (Playing && node.Template.Id == GrabNode.Templates.LEVEL_COMPLETE)
+            {
+                NormalModeSucceed(grabber);
             }
 
             if (grabber.IsPlayer)

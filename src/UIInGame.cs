@@ -24,7 +24,7 @@ public class UIInGame : UIScreen
 
     void Update()
     {
-        if (Game.Instance.ProgressMode == GameMode.DistanceToTravel)
+        if (Game.Instance.ProgressMode == Game.LevelProgressMode.ENDLESS)
         {
             m_score.SetScore((int)Game.Session.Score.Distance);
         }

@@ -116,7 +116,7 @@ public class UIScroller : MonoBehaviour
         ShowRetakeIcon();
         Game.UI.DoPhotoFlash();
         string qrData = null;
-        Texture2D texture = Game.Level.CharSelect.TakeScreenie(ref qrData);
+        RenderTexture texture = Game.Level.CharSelect.TakeScreenie(ref qrData);
         // qrData is filled in by TakeScreenie through the ref and can stay null.
         Game.UI.PhotoDialog.Show(texture, qrData);//easy peasey lemon squeezey
     }

@@ -200,7 +200,7 @@ public class UITitle : UIScreen
 
     void OnPressedFeedback(UIDialog.ButtonPressed button)
     {
-        if (button == UIDialog.ButtonPressed.Positive)
+        if (button == UIDialog.ButtonPressed.BUTTON_0)
         {
             Game.OpenFeedbackPage();
         }
@@ -409,7 +409,7 @@ public class UITitle : UIScreen
     /// </summary>
     private bool NeedsNotificationsRequest()
     {
-        return Game.Save.GetNotificationState() == GameSave.NotificationState.UNKNOWN
+        return Game.Save.GetNotificationState() == GameSave.NotificationState.UNREQUESTED
           && Game.Stats.GetStatPersistent("luckySessions") >= 2;
     }
 
@@ -431,7 +431,7 @@ public class UITitle : UIScreen
 
     private static void SetNotificationPrefs(UIDialog.ButtonPressed button)
     {
-        if (button == UIDialog.ButtonPressed.Positive)
+        if (button == UIDialog.ButtonPressed.BUTTON_0)
         {
             Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
             Game.Offers.RegisterForNotifications();

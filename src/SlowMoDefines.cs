@@ -1,0 +1,7 @@
+/// <summary>
+/// Index into SlowMoControl's standard effects.
+/// </summary>
+public enum SlowMoDefines
+{
+    PRIZE
+}

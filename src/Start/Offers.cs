@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// The offer and store data that the Game prefab's OfferManager and StoreSettings would hold.
+/// </summary>
+internal static class Offers
+{
+    internal static object[] EndSession()
+    {
+        return new object[] {
+            Offer(OfferDefines.REVIVE_FOR_COINS, OfferManager.OfferCostType.COINS, 50, OfferManager.OfferRewardType.SECOND_CHANCE, 1, OfferManager.OfferConditionType.NOT_REVIVED),
+            Offer(OfferDefines.MORE_COINS_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.GET_COINS, 25),
+            Offer(OfferDefines.COIN_DOUBLE_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.MULTIPLY_COINS, 2, OfferManager.OfferConditionType.COINS_MIN),
+            Offer(OfferDefines.COIN_PURCHASE_SPECIAL_0, OfferManager.OfferCostType.PURCHASE, 0, OfferManager.OfferRewardType.GET_COINS, 2000).Set("m_costProductId", "coins_special_0"),
+            Offer(OfferDefines.NEXT_LUCKY_SLING, OfferManager.OfferCostType.NONE, 0, OfferManager.OfferRewardType.NONE, 0),
+        };
+    }
+
+    static OfferManager.Offer Offer(string id, OfferManager.OfferCostType cost, int costAmount, OfferManager.OfferRewardType reward, int rewardAmount, params OfferManager.OfferConditionType[] conditions)
+    {
+        object[] conds = new object[conditions.Length];
+        for (int i = 0; i < conditions.Length; i++)
+        {
+            conds[i] = Build.Data<OfferManager.OfferCondition>("m_type", conditions[i], "m_value", conditions[i] == OfferManager.OfferConditionType.COINS_MIN ? 10 : 0);
+        }
+        return Build.Data<OfferManager.Offer>("m_id", id, "m_displayText", id, "m_cost", cost, "m_costAmount", costAmount,
+            "m_reward", reward, "m_rewardAmount", rewardAmount, "m_chance", new RegrowthSelectionParams(), "m_conditions", conds);
+    }
+
+    internal static object[] PurchaseScreen()
+    {
+        return new object[] {
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins0", "m_displayText", "coins0", "m_costProductId", "coins_0", "m_rewardAmount", 500, "m_purchasePriceTier", 1),
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins1", "m_displayText", "coins1", "m_costProductId", "coins_1", "m_rewardAmount", 1500, "m_purchasePriceTier", 2),
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins2", "m_displayText", "coins2", "m_costProductId", "coins_2", "m_rewardAmount", 5000, "m_purchasePriceTier", 3),
+        };
+    }
+
+    internal static object[] Products()
+    {
+        return new object[] { Product("coins_0"), Product("coins_1"), Product("coins_2"), Product("coins_special_0") };
+    }
+
+    static StoreSettings.StoreItem Product(string id)
+    {
+        return Build.Data<StoreSettings.StoreItem>("m_id", id, "m_productId", id, "m_productIdGoogle", "", "m_consumable", true);
+    }
+}

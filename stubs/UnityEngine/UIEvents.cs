@@ -1,0 +1,174 @@
+// Stands in for Unity's engine: UnityEvent and the EventSystem's events, handlers and ExecuteEvents.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    // Listeners added in code are runtime calls: like Unity, Instantiate does not copy them. The
+    // persistent calls are the ones wired in the editor: serialized, so a copy keeps them.
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] List<Delegate> m_Calls;
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
+
+        public void RemoveAllListeners()
+        {
+            Calls.Clear();
+        }
+
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                call.Invoke();
+            }
+        }
+    }
+
+    [Serializable]
+    internal class PersistentCall
+    {
+        [SerializeField] internal Object m_Target;
+        [SerializeField] internal string m_MethodName;
+        [SerializeField] internal string m_StringArgument;
+        [SerializeField] internal bool m_BoolArgument;
+        [SerializeField] internal Type m_ArgumentType;
+
+        internal void Invoke()
+        {
+            if (m_Target == null)
+            {
+                return;
+            }
+            Type[] types = m_ArgumentType == null ? Type.EmptyTypes : new[] { m_ArgumentType };
+            object[] args = m_ArgumentType == null ? null : new object[] { m_ArgumentType == typeof(string) ? (object)m_StringArgument : m_BoolArgument };
+            m_Target.GetType().GetMethod(m_MethodName, types).Invoke(m_Target, args);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { Calls.Remove(call); }
+
+        public void Invoke()
+        {
+            foreach (Delegate d in Calls.ToArray())
+            {
+                ((UnityAction)d)();
+            }
+            InvokePersistent();
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        protected UnityEvent()
+        {
+        }
+
+        public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in Calls.ToArray())
+            {
+                ((UnityAction<T0>)d)(arg0);
+            }
+            InvokePersistent();
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface ISubmitHandler : IEventSystemHandler
+    {
+        void OnSubmit(BaseEventData eventData);
+    }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        static readonly EventFunction<ISubmitHandler> s_submit = (h, d) => h.OnSubmit(d);
+        static readonly EventFunction<IPointerClickHandler> s_click = (h, d) => h.OnPointerClick(d as PointerEventData);
+
+        public static EventFunction<ISubmitHandler> submitHandler { get { return s_submit; } }
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_click; } }
+
+        // Calls functor on each component of target that implements T (behaviours only when active and enabled).
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null)
+            {
+                return false;
+            }
+            bool handled = false;
+            foreach (Component c in target.m_components.ToArray())
+            {
+                Behaviour b = c as Behaviour;
+                if (c is T && !c.m_destroyed && (b == null || b.isActiveAndEnabled))
+                {
+                    functor((T)(object)c, eventData);
+                    handled = true;
+                }
+            }
+            return handled;
+        }
+    }
+}
