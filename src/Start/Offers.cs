@@ -8,20 +8,26 @@ internal static class Offers
     internal static object[] EndSession()
     {
         return new object[] {
-            Offer(OfferDefines.REVIVE_FOR_COINS, OfferManager.OfferCostType.COINS, 50, OfferManager.OfferRewardType.SECOND_CHANCE, 1, OfferManager.OfferConditionType.NOT_REVIVED),
+            Offer(OfferDefines.REVIVE_FOR_COINS, OfferManager.OfferCostType.COINS, 50, OfferManager.OfferRewardType.SECOND_CHANCE, 1,
+                (OfferManager.OfferConditionType.NOT_REVIVED, 0)),
             Offer(OfferDefines.MORE_COINS_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.GET_COINS, 25),
-            Offer(OfferDefines.COIN_DOUBLE_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.MULTIPLY_COINS, 2, OfferManager.OfferConditionType.COINS_MIN),
-            Offer(OfferDefines.COIN_PURCHASE_SPECIAL_0, OfferManager.OfferCostType.PURCHASE, 0, OfferManager.OfferRewardType.GET_COINS, 2000).Set("m_costProductId", "coins_special_0"),
-            Offer(OfferDefines.NEXT_LUCKY_SLING, OfferManager.OfferCostType.NONE, 0, OfferManager.OfferRewardType.NONE, 0),
+            Offer(OfferDefines.COIN_DOUBLE_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.MULTIPLY_COINS, 2,
+                (OfferManager.OfferConditionType.COINS_MIN, 10)),
+            Offer(OfferDefines.COIN_PURCHASE_SPECIAL_0, OfferManager.OfferCostType.PURCHASE, 0, OfferManager.OfferRewardType.GET_COINS, 2000,
+                (OfferManager.OfferConditionType.MIN_GAMES_SINCE_LAST_PURCHASE_SPECIAL, 5)).Set("m_costProductId", "coins_special_0"),
+            // Shown on the first lucky session only, never drawn.
+            Offer(OfferDefines.NEXT_LUCKY_SLING, OfferManager.OfferCostType.NONE, 0, OfferManager.OfferRewardType.NONE, 0)
+                .Set("m_chance", Build.Data<RegrowthSelectionParams>("m_maxChance", 0f)),
         };
     }
 
-    static OfferManager.Offer Offer(string id, OfferManager.OfferCostType cost, int costAmount, OfferManager.OfferRewardType reward, int rewardAmount, params OfferManager.OfferConditionType[] conditions)
+    static OfferManager.Offer Offer(string id, OfferManager.OfferCostType cost, int costAmount, OfferManager.OfferRewardType reward, int rewardAmount,
+        params (OfferManager.OfferConditionType type, int value)[] conditions)
     {
         object[] conds = new object[conditions.Length];
         for (int i = 0; i < conditions.Length; i++)
         {
-            conds[i] = Build.Data<OfferManager.OfferCondition>("m_type", conditions[i], "m_value", conditions[i] == OfferManager.OfferConditionType.COINS_MIN ? 10 : 0);
+            conds[i] = Build.Data<OfferManager.OfferCondition>("m_type", conditions[i].type, "m_value", conditions[i].value);
         }
         return Build.Data<OfferManager.Offer>("m_id", id, "m_displayText", id, "m_cost", cost, "m_costAmount", costAmount,
             "m_reward", reward, "m_rewardAmount", rewardAmount, "m_chance", new RegrowthSelectionParams(), "m_conditions", conds);

@@ -74,10 +74,12 @@ public static class Scene
 
     static GameCamera CameraPrefab()
     {
+        // The rig follows the play; the camera inside it is offset by shakes and nudges.
         GameObject go = Build.Prefab("gameCamera");
-        go.transform.localPosition = new Vector3(0f, 0f, -10f);
-        go.tag = "MainCamera";
-        Camera cam = go.Add<Camera>();
+        GameObject lens = Build.Child(go, "camera");
+        lens.transform.localPosition = new Vector3(0f, 0f, -10f);
+        lens.tag = "MainCamera";
+        Camera cam = lens.Add<Camera>();
         cam.orthographicSize = 8f;
 
         GameObject walls = Build.Child(go, "walls");
@@ -85,12 +87,11 @@ public static class Scene
         Build.Child(walls, "left", -5f, 0f).Add<BoxCollider2D>().size = new Vector2(1f, 40f);
         Build.Child(walls, "right", 5f, 0f).Add<BoxCollider2D>().size = new Vector2(1f, 40f);
 
-        // The trigger below the screen that culls whatever falls out of view.
-        GameObject cull = Build.Child(go, "cull", 0f, -12f);
+        // The trigger below the screen that culls whatever falls out of view, deep enough that a
+        // fast fall can't step over it.
+        GameObject cull = Build.Child(go, "cull", 0f, -20f);
         cull.tag = "Cull";
-        BoxCollider2D cullBox = cull.Add<BoxCollider2D>();
-        cullBox.size = new Vector2(20f, 2f);
-        cullBox.isTrigger = true;
+        cull.Add<BoxCollider2D>("size", new Vector2(200f, 20f), "isTrigger", true);
 
         return go.Add<GameCamera>("m_collision", walls, "m_camera", cam, "m_particleColliders", Build.Child(go, "particleColliders"));
     }

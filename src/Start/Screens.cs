@@ -56,6 +56,7 @@ internal static class Screens
             "m_waitingForStore", waiting,
             "m_gameBlockingUI", new object[] { dialog.gameObject, purchases.gameObject, photo.gameObject },
             "m_prizeRenderPrefab", PrizeRenderPrefab(),
+            "m_coinTallyTiming", Tally(), "m_coinSpendTiming", Tally(), "m_coinPurchaseTiming", Tally(),
             "m_bounceUp", Build.Curve(go, "bounceUp", new Keyframe(0f, 1f), new Keyframe(0.5f, 1.1f), new Keyframe(1f, 1f)),
             "m_bounceDown", Build.Curve(go, "bounceDown", new Keyframe(0f, 1f), new Keyframe(0.5f, 0.9f), new Keyframe(1f, 1f)));
         ui.Fill();
@@ -65,7 +66,7 @@ internal static class Screens
         Wire(title.Get("m_characters"), ui.ToCharacterSelect);
         Wire(title.Get("m_purchases"), ui.ShowPurchases);
 
-        Wire(Button(results, "retryButton"), results.OnClickedRetry);
+        Wire(results.Get("m_continueButton"), results.OnClickedRetry);
         Wire(results.Get("m_offerButton").Get("m_button"), results.OnClickedOffer);
 
         Wire(pachinko.Get("m_playButton"), pachinko.OnClickPlay);
@@ -143,6 +144,25 @@ internal static class Screens
                 screen.Set("m_button" + i, Button(Build.UIChild(box, "holder" + i).transform, "button" + i));
             }
         }
+        else if (screen is UIResults)
+        {
+            // The offer's parts sit in the containers that it shows for each kind of offer.
+            UIOffer offer = Build.UIChild(go, "offer").Add<UIOffer>();
+            offer.Set(
+                "m_buttonHolder", offer.FillIn(Build.UIChild(offer.gameObject, "buttonHolder"), "m_button", "m_sticker"),
+                "m_coinInfo", offer.FillIn(Build.UIChild(offer.gameObject, "coinInfo"), "m_coinOfferText", "m_multiplySign", "m_plusSign"),
+                "m_reviveInfo", offer.FillIn(Build.UIChild(offer.gameObject, "reviveInfo"), "m_reviveCost"),
+                "m_challengeInfo", offer.FillIn(Build.UIChild(offer.gameObject, "challengeInfo"), "m_friendName", "m_challengeCoinAmount"),
+                "m_textOfferBacking", offer.FillIn(Build.UIChild(offer.gameObject, "textOfferBacking"), "m_textOfferText"),
+                "m_purchaseContainer", offer.FillIn(Build.UIChild(offer.gameObject, "purchaseContainer"), "m_purchasePrice", "m_purchaseCoins", "m_purchaseCoinsOriginal"));
+            GameObject timer = Build.UIChild(offer.gameObject, "timerText");
+            timer.Add<Text>();
+            offer.Set("m_timerText", timer.Add<UITimerText>());
+            screen.Set("m_offerButton", offer.Fill());
+            GameObject retryPanel = Build.UIChild(go, "retryPanel");
+            retryPanel.Add<Image>();
+            screen.Set("m_retryPanel", screen.FillIn(retryPanel, "m_continueButton").transform);
+        }
         else if (screen is UIOptions)
         {
             foreach (string field in new[] { "m_musicToggle", "m_sfxToggle", "m_notificationsToggle" })
@@ -150,7 +170,8 @@ internal static class Screens
                 screen.Set(field, Build.UIChild(go, field.Substring(2)).Add<UIToggleSlider>());
             }
         }
-        return screen.Fill();
+        // A finished level shows no prize spinner: its closing chunk holds no wheel.
+        return screen.Fill("m_prizeSpinner");
     }
 
     static UIButton Button(Component screen, string name)
@@ -168,6 +189,15 @@ internal static class Screens
     static void Slider(UIOptions options, string field, UnityAction handler)
     {
         UnityEventTools.AddVoidPersistentListener(((Slider)options.Get(field)).onValueChanged, handler);
+    }
+
+    /// <summary>
+    /// Counting takes from half a second to two, by the size of the change, then rests briefly.
+    /// </summary>
+    static CoinTallyProps Tally()
+    {
+        return Build.Data<CoinTallyProps>("m_coinTallyTiming", Build.Range(0f, 500f, 0.5f, 2f), "m_endingDelay", 0.5f,
+            "m_soundComplete", "uiCoinTallyComplete", "m_soundTick", "uiCoinTick");
     }
 
     static PrizeRender PrizeRenderPrefab()

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Drives the game as its player does: the start's scene, frames, and the pointer on the
+/// character's grab handle.
+/// </summary>
+internal static class Play
+{
+    internal static string NewSave()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+    }
+
+    /// <summary>
+    /// Starts the program on the given save and waits until the character hangs on the start
+    /// node. setup runs on the save before the scene loads.
+    /// </summary>
+    internal static void Boot(string save, Action setup = null)
+    {
+        Host.Reset(save);
+        if (setup != null)
+        {
+            setup();
+        }
+        Scene.Load();
+        Host.Advance(3f);
+    }
+
+    /// <summary>
+    /// Presses the grab handle, drags the pointer to a world point and lets go.
+    /// </summary>
+    internal static void Pull(Vector2 world)
+    {
+        Vector2 handle = Host.ScreenPointOf("grabHandle");
+        Vector2 to = Camera.main.WorldToScreenPoint(world);
+        Host.Press(handle);
+        Host.Frame();
+        for (int i = 1; i <= 10; i++)
+        {
+            Host.Drag(Vector2.Lerp(handle, to, i / 10f));
+            Host.Frame();
+        }
+        Host.Release();
+        Host.Frame();
+    }
+
+    /// <summary>
+    /// Flings the character from its node so that it peaks at the target, then waits.
+    /// </summary>
+    internal static void FlingTo(Vector2 target, float wait = 1.5f)
+    {
+        Character c = Game.Player;
+        Vector2 d = target - c.Position;
+        float g = -Physics2D.gravity.y * 7f;
+        float vy = Mathf.Sqrt(2f * g * Mathf.Max(d.y + 0.5f, 1f));
+        Vector2 v = new Vector2(d.x / (vy / g), vy);
+        // The jump mapping turns a pull of 0.5 to 3.75 into a speed of 20 to 40.
+        float pull = Mathf.Clamp(0.5f + (v.magnitude - 20f) / 20f * 3.25f, 0.6f, 3.75f);
+        Pull(c.Node.Position - v.normalized * pull);
+        Host.Advance(wait);
+    }
+
+    /// <summary>
+    /// The lowest node above the one the character hangs on, or null.
+    /// </summary>
+    internal static GrabNode NodeAbove()
+    {
+        GrabNode from = Game.Player.Node;
+        GrabNode best = null;
+        List<EntityBase>.Enumerator it;
+        Game.Entities.GetActiveEntities(EntityDefines.GRAB_NODE, out it);
+        while (it.MoveNext())
+        {
+            GrabNode n = (GrabNode)it.Current;
+            if (n != from && n.Position.y > from.Position.y + 1f && (best == null || n.Position.y < best.Position.y))
+            {
+                best = n;
+            }
+        }
+        return best;
+    }
+
+    /// <summary>
+    /// Climbs node by node until the character hangs on a node of that template.
+    /// </summary>
+    internal static void ClimbTo(string template, int maxNodes = 30)
+    {
+        for (int i = 0; i < maxNodes && Game.Player.Node.Template.Id != template; i++)
+        {
+            FlingTo(NodeAbove().Position);
+        }
+    }
+
+    /// <summary>
+    /// Flings the character off the side of the screen, to fall below the camera.
+    /// </summary>
+    internal static void FallOff(float wait = 3f)
+    {
+        Pull(Game.Player.Node.Position + new Vector2(-3f, -0.5f));
+        Host.Advance(wait);
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The start's jobs: boot to the title, a run from the drop to the results, retry and revive,
+/// and the save, driven through the start's scene as the program runs it.
+/// </summary>
+public class StartTests : IDisposable
+{
+    readonly string m_save = Play.NewSave();
+
+    public void Dispose()
+    {
+        File.Delete(m_save);
+    }
+
+    [Fact]
+    public void Boot_ShowsTheTitleWithTheCoins_AndTheCharacterOnTheStartNode()
+    {
+        Play.Boot(m_save);
+
+        string screen = Host.Show();
+        Assert.Contains("screen title", screen);
+        Assert.Contains("\"88888888\"", screen);
+        Assert.Equal(CharacterDefines.STARTING_CHARACTER, Game.Player.Template.Id);
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void FlingFromTheStartNode_OntoANode_StartsTheRun()
+    {
+        Play.Boot(m_save);
+
+        Play.FlingTo(Play.NodeAbove().Position);
+
+        Assert.Equal(GrabNode.Templates.REGULAR, Game.Player.Node.Template.Id);
+        Assert.True(Game.Session.Playing);
+        Assert.Contains("screen inGame", Host.Show());
+    }
+
+    [Fact]
+    public void ATapTooShort_DoesNotFling()
+    {
+        Play.Boot(m_save);
+
+        Play.Pull(Game.Player.Node.Position - new Vector2(0f, 0.3f));
+        Host.Advance(1f);
+
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+        Assert.False(Game.Session.Playing);
+    }
+
+    [Fact]
+    public void ACoinOnTheWay_AddsToTheSessionCoins()
+    {
+        Play.Boot(m_save);
+
+        Play.FlingTo(Play.NodeAbove().Position);
+
+        Assert.Equal(1, Game.Inventory.SessionCoins);
+        Assert.Equal(88888888, Game.Inventory.TotalCoins);
+    }
+
+    [Fact]
+    public void Climbing_SpawnsTheLevelAbove_CountsDownTheDistance_AndTheClosingNodeCompletesTheLevel()
+    {
+        Play.Boot(m_save);
+        Assert.Contains("levelNumber: \"0\"", Host.Show());
+
+        Play.FlingTo(Play.NodeAbove().Position);
+        float total = Game.Level.LevelTotalDistance;
+        Assert.Contains("score: \"" + (int)(total - Game.Session.Score.Distance) + "\"", Host.Show());
+
+        Play.ClimbTo(GrabNode.Templates.LEVEL_COMPLETE);
+        Host.Advance(4f);
+
+        Assert.True(Game.Session.Score.Distance >= total);
+        Assert.Equal(LevelResult.SUCCESS, Game.Session.CurrentLevelResult);
+        Assert.Equal(1, Game.Level.LevelProgress);
+        Assert.Contains("resultText: \"COMPLETED!\"", Host.Show());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void FallingBelowTheCamera_KillsTheCharacter_AndShowsTheResultsWithTheSessionCoins()
+    {
+        Play.Boot(m_save);
+        Play.FlingTo(Play.NodeAbove().Position);
+
+        Play.FallOff();
+
+        Assert.Equal(Session.SessionState.DEAD, Game.Session.State);
+        string screen = Host.Show();
+        Assert.Contains("screen results", screen);
+        Assert.Contains("resultText: \"TRY AGAIN?\"", screen);
+        Assert.Contains("text: \"1\"", screen);
+    }
+
+    [Fact]
+    public void TouchingAHazard_KillsTheCharacter()
+    {
+        Play.Boot(m_save);
+        Play.FlingTo(Play.NodeAbove().Position);
+        GrabNode next = Play.NodeAbove();
+        Game.Entities.Spawn(EntityDefines.OBSTACLE, "tplSpikes", (Game.Player.Position + next.Position) * 0.5f);
+
+        Play.FlingTo(next.Position, 0.5f);
+
+        Assert.Equal(Session.SessionState.DEAD, Game.Session.State);
+        Assert.Null(Game.Player);
+    }
+
+    [Fact]
+    public void Retry_BanksTheCoins_AndStartsAgainFromTheTitle()
+    {
+        Play.Boot(m_save);
+        Play.FlingTo(Play.NodeAbove().Position);
+        Play.FallOff();
+
+        Assert.True(Host.Click("continueButton"));
+        Host.Advance(4f);
+
+        Assert.Equal(88888889, Game.Inventory.TotalCoins);
+        Assert.Equal(88888889, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
+        Assert.False(Game.Session.Playing);
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+        Assert.DoesNotContain("screen results", Host.Show());
+    }
+
+    [Fact]
+    public void ReviveForCoins_SpendsTheCoins_AndPutsTheCharacterBackOnTheReviveNode()
+    {
+        Play.Boot(m_save);
+        Play.FlingTo(Play.NodeAbove().Position);
+        // A player past the first sessions and the first prize wheel is offered end-of-run offers.
+        Game.Stats.SetStat("sessions", 3, true);
+        Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
+        while (Game.Session.Score.Distance <= 40)
+        {
+            Play.FlingTo(Play.NodeAbove().Position);
+        }
+        Play.FallOff(6f);
+        Assert.Contains("reviveCost: \"50\"", Host.Show());
+
+        Assert.True(Host.Click("button"));
+        Host.Advance(5f);
+
+        Assert.Equal(88888888 - 50, Game.Inventory.TotalCoins);
+        Assert.True(Game.Session.HasRevived);
+        Assert.True(Game.Player.IsAttached);
+        Assert.True(Game.Player.Position.y > 30f);
+    }
+
+    [Fact]
+    public void TheSave_KeepsCoinsAndLevelProgress_ForTheNextStart()
+    {
+        Play.Boot(m_save);
+        Play.ClimbTo(GrabNode.Templates.LEVEL_COMPLETE);
+        Host.Advance(4f);
+        Assert.True(Host.Click("continueButton"));
+        Host.Advance(4f);
+        int coins = Game.Inventory.TotalCoins;
+        Host.Quit();
+
+        Play.Boot(m_save);
+
+        Assert.Equal(coins, Game.Inventory.TotalCoins);
+        Assert.Equal(1, Game.Level.LevelProgress);
+        Assert.Contains("levelNumber: \"1\"", Host.Show());
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+    }
+}
