@@ -158,7 +158,7 @@ public class UI : MonoBehaviour
 		{
 			if(Game.Session.NormalMode || Game.Session.PrizeWheelMode)
 			{
-				if(m_title.IsTitleSettled() && m_title.IsShowing() && Game.Session.State == Session.SessionState.READY && !Dialog.IsShowingDialog())
+				if(m_title.IsTitleSettled() && m_title.IsShowing() && Game.Session.State == Session.SessionState.READY && !Dialog.IsShowingDialog() && !m_purchases.gameObject.activeSelf)
 				{
 					Debug.Log("Back Button Quit");
 					Application.Quit();

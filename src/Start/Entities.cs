@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 internal static class Entities
 {
-    internal static readonly string[] Characters = { CharacterDefines.STARTING_CHARACTER, "gorilla", "lemur", "baboon", "gibbon" };
+    internal static readonly string[] Characters = { CharacterDefines.STARTING_CHARACTER, "gorilla", "lemur", "baboon", "gibbon", "koala", "kangaroo", "wombat", "possum", "quokka" };
 
     static readonly string[] ParticleIds = {
         "explosion", "grabNodeSnap", "newPrizeEffect", "coinCollect", ParticleDefines.NODE_DUST, ParticleDefines.REVIVE,
@@ -34,6 +34,8 @@ internal static class Entities
                 Type(EntityDefines.GIB, GibPrefab(), new object[] { gib }),
                 Type(EntityDefines.OBSTACLE, HazardPrefab(), new object[] {
                     Build.Child(Holder(go, EntityDefines.OBSTACLE), "tplSpikes").Add<LevelDecorationTemplate>() }),
+                PrizeWheel.Type(go),
+                Pachinko.Peg(), Pachinko.Floor(Pachinko.DEATH, TagDefines.DEATH, 10f), Pachinko.Floor(Pachinko.CULL, TagDefines.CULL, 40f),
             },
             "m_particles", particles);
     }
@@ -50,7 +52,7 @@ internal static class Entities
 
     static object[] CharacterTemplates(GameObject holder, GibTemplate gib)
     {
-        string[] ids = { Characters[0], Characters[1], Characters[2], Characters[3], Characters[4], CharacterDefines.MATT, CharacterDefines.DEAN };
+        string[] ids = new System.Collections.Generic.List<string>(Characters) { CharacterDefines.MATT, CharacterDefines.DEAN }.ToArray();
         object[] templates = new object[ids.Length];
         for (int i = 0; i < ids.Length; i++)
         {
@@ -59,7 +61,7 @@ internal static class Entities
             Build.Child(t, CharacterTemplate.OBJ_NAME_FACE, 0f, 0.2f).Add<SpriteRenderer>("sprite", Build.Blank);
             Build.Child(t, "mouth", 0f, -0.2f).Add<SpriteRenderer>("sprite", Build.Blank);
             Build.Child(t, "eyeBacking", 0f, 0.3f).Add<SpriteRenderer>("sprite", Build.Blank);
-            templates[i] = t.Add<CharacterTemplate>("m_gibs", gib, "m_characterSet", Scene.CHARACTER_SET,
+            templates[i] = t.Add<CharacterTemplate>("m_gibs", gib, "m_characterSet", i / 5 == 1 ? Scene.SECOND_SET : Scene.CHARACTER_SET,
                 "m_name", "CHAR/" + ids[i].ToUpperInvariant(), "m_isPlayable", i < Characters.Length,
                 "m_particleDeath", "explosion", "m_soundDie", "gameDie",
                 "m_spriteGrabbingArmLeft", Build.Blank, "m_spriteGrabbingArmRight", Build.Blank);
@@ -102,7 +104,7 @@ internal static class Entities
             "m_defaultDisposition", disposition.GetComponent<CharacterDisposition>(),
             "m_limbs", new object[0],
             "m_jumpMapping", Build.Range(0.5f, 3.75f, 20f, 40f),
-            "m_jumpMappingPachinko", Build.Range(0.5f, 3.75f, 10f, 25f));
+            "m_jumpMappingPachinko", Build.Range(0.5f, 3.75f, 20f, 40f));
         c.Set("m_grabber", grabber.Add<GrabHandle>("m_player", c));
         return c.Fill();
     }

@@ -24,12 +24,13 @@ internal static class LevelPrefab
                 Chunk("chunkZigzag", true, ("node", 1f, 2f, null), ("node", -1f, 6f, null), ("coin", 0f, 4f, null)),
                 Chunk("chunkHazard", true, ("node", 0f, 3f, null), ("node", 0f, 7f, null), (EntityDefines.OBSTACLE, 2.5f, 5f, "tplSpikes")) },
             "m_rewardChunks", new object[] { Chunk("chunkLevelComplete", false, ("node", 0f, 3f, GrabNode.Templates.LEVEL_COMPLETE)) },
-            "m_chunkPachinko", Chunk("chunkPachinko", false, ("node", 0f, 2f, GrabNode.Templates.START)),
-            "m_chunkPrizeWheel", Chunk("chunkPrizeWheel", false, ("node", 0f, 2f, GrabNode.Templates.START), ("node", 0f, 8f, GrabNode.Templates.PRIZE_WHEEL_LAUNCH)),
+            "m_chunkPachinko", Pachinko.Chunk(),
+            "m_chunkPrizeWheel", Chunk("chunkPrizeWheel", false, ("node", 0f, 2f, GrabNode.Templates.START), ("node", 0f, 8f, GrabNode.Templates.PRIZE_WHEEL_LAUNCH),
+                (PrizeWheel.TYPE, 0f, 14f, PrizeWheel.TEMPLATE)),
             "m_progSettings", progress,
             "POINTS_NODE_EASY", 1f);
 
-        GameObject prizeRack = Build.Child(go, "prizeRack", 100f, 0f);
+        GameObject prizeRack = Build.Child(go, "prizeRack", 0f, Pachinko.RACK_Y);
         CharacterPrizeRack rack = prizeRack.Add<CharacterPrizeRack>("m_renderCam", Build.Child(prizeRack, "renderCam").Add<Camera>());
 
         GameObject fader = Build.Child(go, "initialFader");
@@ -42,9 +43,9 @@ internal static class LevelPrefab
             "m_camTargetPachinkoWin", Build.Child(go, "camTargetPachinkoWin", 0f, -20f).transform,
             "m_camTargetPachinkoLose", Build.Child(go, "camTargetPachinkoLose", 0f, -20f).transform,
             "m_camTargetPachinkoWait", Build.Child(go, "camTargetPachinkoWait", 0f, 0f).transform,
-            "m_camTargetCharSelect", Build.Child(go, "camTargetCharSelect", 0f, 4f).transform,
+            "m_camTargetCharSelect", Build.Child(go, "camTargetCharSelect", 0f, -6f).transform,
             "m_initialFader", fader.Add<SpriteRenderer>("sprite", Build.Blank),
-            "m_carousel", Build.Child(go, "characterPages").Add<CharacterPages>().Fill(),
+            "m_carousel", Services.Screenie(Build.Child(go, "characterPages", 0f, -5f).Add<CharacterPages>().Fill()),
             "m_prizeRack", rack);
     }
 

@@ -14,7 +14,7 @@ internal static class Offers
             Offer(OfferDefines.COIN_DOUBLE_FOR_AD, OfferManager.OfferCostType.WATCH_AD, 0, OfferManager.OfferRewardType.MULTIPLY_COINS, 2,
                 (OfferManager.OfferConditionType.COINS_MIN, 10)),
             Offer(OfferDefines.COIN_PURCHASE_SPECIAL_0, OfferManager.OfferCostType.PURCHASE, 0, OfferManager.OfferRewardType.GET_COINS, 2000,
-                (OfferManager.OfferConditionType.MIN_GAMES_SINCE_LAST_PURCHASE_SPECIAL, 5)).Set("m_costProductId", "coins_special_0"),
+                (OfferManager.OfferConditionType.MIN_GAMES_SINCE_LAST_PURCHASE_SPECIAL, 5)).Set("m_costProductId", "coins_special_0", "m_purchasePriceTier", 1, "m_particleAwarded", ParticleDefines.LUCKY_SLING_COINS),
             // Shown on the first lucky session only, never drawn.
             Offer(OfferDefines.NEXT_LUCKY_SLING, OfferManager.OfferCostType.NONE, 0, OfferManager.OfferRewardType.NONE, 0)
                 .Set("m_chance", Build.Data<RegrowthSelectionParams>("m_maxChance", 0f)),
@@ -36,9 +36,9 @@ internal static class Offers
     internal static object[] PurchaseScreen()
     {
         return new object[] {
-            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins0", "m_displayText", "coins0", "m_costProductId", "coins_0", "m_rewardAmount", 500, "m_purchasePriceTier", 1),
-            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins1", "m_displayText", "coins1", "m_costProductId", "coins_1", "m_rewardAmount", 1500, "m_purchasePriceTier", 2),
-            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins2", "m_displayText", "coins2", "m_costProductId", "coins_2", "m_rewardAmount", 5000, "m_purchasePriceTier", 3),
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins0", "m_displayText", "coins0", "m_costProductId", "coins_0", "m_rewardAmount", 500, "m_purchasePriceTier", 1, "m_particleAwarded", ParticleDefines.LUCKY_SLING_COINS),
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins1", "m_displayText", "coins1", "m_costProductId", "coins_1", "m_rewardAmount", 1500, "m_purchasePriceTier", 2, "m_particleAwarded", ParticleDefines.LUCKY_SLING_COINS),
+            Build.Data<OfferManager.CoinScreenOffer>("m_id", "coins2", "m_displayText", "coins2", "m_costProductId", "coins_2", "m_rewardAmount", 5000, "m_purchasePriceTier", 3, "m_particleAwarded", ParticleDefines.LUCKY_SLING_COINS),
         };
     }
 

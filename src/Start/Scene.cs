@@ -10,6 +10,7 @@ using DarkTonic.MasterAudio;
 public static class Scene
 {
     internal const string CHARACTER_SET = "simian";
+    internal const string SECOND_SET = "marsupial";
 
     public static void Load()
     {
@@ -43,12 +44,13 @@ public static class Scene
             Build.Data<SlowMoParams>("m_curve", new AnimationCurve(new Keyframe(0f, 0.2f), new Keyframe(1f, 1f)), "m_duration", 1.5f) });
 
         Inventory inventory = go.Add<Inventory>("m_characterSets", new object[] {
-            Build.Data<CharacterSet>("m_id", CHARACTER_SET, "m_displayName", "CHARSET/SIMIAN", "m_bgTex", Build.Blank, "m_bgDetail", Build.Blank) });
+            Build.Data<CharacterSet>("m_id", CHARACTER_SET, "m_displayName", "CHARSET/SIMIAN", "m_bgTex", Build.Blank, "m_bgDetail", Build.Blank),
+            Build.Data<CharacterSet>("m_id", SECOND_SET, "m_displayName", "CHARSET/MARSUPIAL", "m_bgTex", Build.Blank, "m_bgDetail", Build.Blank) });
 
         OfferManager offers = go.Add<OfferManager>(
             "m_endSessionOffers", Offers.EndSession(),
             "m_purchaseScreenOffers", Offers.PurchaseScreen(),
-            "m_characterInitialPachinkoOrder", new object[0]);
+            "m_characterInitialPachinkoOrder", Pachinko.FirstPrizes());
 
         StoreSettings store = go.Add<StoreSettings>("m_products", Offers.Products());
 
@@ -69,6 +71,7 @@ public static class Scene
             "m_soundFalloffMapping", Build.Range(0f, 30f, 1f, 0f));
         // On this machine the news feed is the file that ships beside the program.
         game.Get("m_news").Set("m_feedUrl", "Start/news.txt");
+        Menus.EasterEggCodes(game);
         return game;
     }
 

@@ -35,6 +35,7 @@ internal static class Screens
         UIDialog dialog = Screen<UIDialog>(canvas, "dialog", false);
         UIPhotoDialog photo = Screen<UIPhotoDialog>(canvas, "photoDialog", false);
         UIScroller scroller = Screen<UIScroller>(canvas, "characterSelect", false);
+        CharacterSelect.Screen(scroller, title);
         UIPrizeWheel prizeWheel = Screen<UIPrizeWheel>(canvas, "prizeWheel", false);
         UIScoreboard scoreboard = Screen<UIScoreboard>(background, "scoreboard", true);
         GameObject waiting = Build.UIChild(canvas, "waitingForStore").Inactive();
@@ -71,45 +72,11 @@ internal static class Screens
 
         Wire(pachinko.Get("m_playButton"), pachinko.OnClickPlay);
         Wire(pachinko.Get("m_backButton"), ui.PachinkoBack);
-        Wire(Button(pachinko, "continueButton"), pachinko.OnContinue);
-        Wire(Button(pachinko, "equipButton"), pachinko.OnEquipCharacter);
-        Wire(Button(pachinko, "shareButton"), pachinko.OnClickedShareButton);
+        Pachinko.Screen(pachinko, title);
 
-        Slider(options, "m_musicToggle", options.OnChangeMusic);
-        Slider(options, "m_sfxToggle", options.OnChangeSFX);
-        Slider(options, "m_notificationsToggle", options.OnChangeNotifications);
-        Wire(Button(options, "newsButton"), options.OnClickedNews);
-        Wire(Button(options, "leaderboardsButton"), options.ShowLeaderboards);
-        Wire(Button(options, "feedbackButton"), options.LeaveFeedback);
-        Wire(Button(options, "privacyButton"), options.OnClickPrivacy);
-        Wire(Button(options, "creditsButton"), options.OnClickCredits);
-        Wire(Button(options, "languageButton"), options.OnClickLanguageSelect);
-        Wire(Button(options, "backButton"), ui.OptionsBack);
+        Menus.Wire(ui, options, credits, languages, purchases);
 
-        Wire(Button(credits, "followDeanButton"), credits.FollowDean);
-        Wire(Button(credits, "followMattButton"), credits.FollowMatt);
-        Wire(Button(credits, "followZanderButton"), credits.FollowZander);
-        Wire(Button(credits, "facebookButton"), credits.FacebookPage);
-        Wire(Button(credits, "backButton"), credits.OnClickedBack);
-
-        foreach (string language in new[] { "en", "fr", "de", "es" })
-        {
-            UnityEventTools.AddStringPersistentListener(Button(languages, language).onClick, languages.SetLanguage, language);
-        }
-        Wire(Button(languages, "backButton"), languages.OnClickedBack);
-
-        for (int i = 0; i < 3; i++)
-        {
-            UICoinBuy buy = Build.UIChild(purchases.gameObject, "coins" + i).Add<UICoinBuy>("m_offerId", "coins" + i);
-            foreach (string label in new[] { "coins", "extra", "price" })
-            {
-                Build.UIChild(buy.gameObject, label).Add<Text>();
-            }
-            Wire(Button(buy, "buyButton"), buy.Buy);
-        }
-        UnityEventTools.AddBoolPersistentListener(Button(purchases, "closeButton").onClick, purchases.Dismiss, false);
-
-        Wire(Button(photo, "shareButton"), photo.Share);
+        Services.Wire(ui);
         Wire(scroller.m_photoButton, scroller.TakeScreenie);
         return ui;
     }
@@ -157,7 +124,7 @@ internal static class Screens
                 "m_purchaseContainer", offer.FillIn(Build.UIChild(offer.gameObject, "purchaseContainer"), "m_purchasePrice", "m_purchaseCoins", "m_purchaseCoinsOriginal"));
             GameObject timer = Build.UIChild(offer.gameObject, "timerText");
             timer.Add<Text>();
-            offer.Set("m_timerText", timer.Add<UITimerText>());
+            offer.Set("m_timerText", Pachinko.PrizeWheelTimer(timer));
             screen.Set("m_offerButton", offer.Fill());
             GameObject retryPanel = Build.UIChild(go, "retryPanel");
             retryPanel.Add<Image>();
@@ -165,30 +132,22 @@ internal static class Screens
         }
         else if (screen is UIOptions)
         {
-            foreach (string field in new[] { "m_musicToggle", "m_sfxToggle", "m_notificationsToggle" })
-            {
-                screen.Set(field, Build.UIChild(go, field.Substring(2)).Add<UIToggleSlider>());
-            }
+            Menus.Options(screen as UIOptions);
         }
         // A finished level shows no prize spinner: its closing chunk holds no wheel.
         return screen.Fill("m_prizeSpinner");
     }
 
-    static UIButton Button(Component screen, string name)
+    internal static UIButton Button(Component screen, string name)
     {
         GameObject go = Build.UIChild(screen.gameObject, name);
         Build.UIChild(go, "label").Add<Text>("m_Text", name);
         return go.Add<UIButton>().Fill();
     }
 
-    static void Wire(object button, UnityAction handler)
+    internal static void Wire(object button, UnityAction handler)
     {
         UnityEventTools.AddVoidPersistentListener(((Button)button).onClick, handler);
-    }
-
-    static void Slider(UIOptions options, string field, UnityAction handler)
-    {
-        UnityEventTools.AddVoidPersistentListener(((Slider)options.Get(field)).onValueChanged, handler);
     }
 
     /// <summary>

@@ -35,6 +35,15 @@ public class GooglePlayConnection
 
     private static readonly GooglePlayConnection s_instance = new GooglePlayConnection();
 
+    static GooglePlayConnection()
+    {
+        Host.Resetting += () =>
+        {
+            state = GPConnectionState.STATE_DISCONNECTED;
+            ActionConnectionStateChanged = null;
+        };
+    }
+
     public static GooglePlayConnection instance
     {
         get { return s_instance; }
@@ -73,7 +82,19 @@ public class GooglePlayManager
     public static Action<GooglePlayResult> ActionFriendsListLoaded;
     public static Action<GP_GamesResult> ActionScoreSubmited;
 
-    private static readonly GooglePlayManager s_instance = new GooglePlayManager();
+    private static GooglePlayManager s_instance = new GooglePlayManager();
+
+    static GooglePlayManager()
+    {
+        Host.Resetting += () =>
+        {
+            s_instance = new GooglePlayManager();
+            ActionScoreRequestReceived = null;
+            ActionPlayerScoreUpdated = null;
+            ActionFriendsListLoaded = null;
+            ActionScoreSubmited = null;
+        };
+    }
 
     private GooglePlayerTemplate m_player;
     private readonly Dictionary<string, GooglePlayerTemplate> m_players = new Dictionary<string, GooglePlayerTemplate>();

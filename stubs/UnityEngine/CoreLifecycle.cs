@@ -162,6 +162,11 @@ namespace UnityEngine
                     {
                         UpdateState(b);
                     }
+                    else if (c is Collider2D && !go.activeInHierarchy)
+                    {
+                        // A collider leaving the scene loses its contacts: back in, it enters afresh.
+                        Physics2D.Forget((Collider2D)c);
+                    }
                 }
             }
         }

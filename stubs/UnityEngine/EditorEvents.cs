@@ -13,12 +13,12 @@ namespace UnityEditor.Events
 
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
         {
-            unityEvent.m_PersistentCalls.Add(new PersistentCall { m_Target = (UnityEngine.Object)call.Target, m_MethodName = call.Method.Name, m_StringArgument = argument, m_ArgumentType = typeof(string) });
+            unityEvent.m_PersistentCalls.Add(new PersistentCall { m_Target = (UnityEngine.Object)call.Target, m_MethodName = call.Method.Name, m_StringArgument = argument, m_ArgumentType = typeof(string).Name });
         }
 
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
         {
-            unityEvent.m_PersistentCalls.Add(new PersistentCall { m_Target = (UnityEngine.Object)call.Target, m_MethodName = call.Method.Name, m_BoolArgument = argument, m_ArgumentType = typeof(bool) });
+            unityEvent.m_PersistentCalls.Add(new PersistentCall { m_Target = (UnityEngine.Object)call.Target, m_MethodName = call.Method.Name, m_BoolArgument = argument, m_ArgumentType = typeof(bool).Name });
         }
     }
 }

@@ -21,8 +21,15 @@ namespace UnityEngine
         static float s_fixedAccumulator;
         static GameObject s_mouseTarget;
 
+        // Plug-in stand-ins that keep static state start afresh, as on a new app start.
+        internal static event Action Resetting;
+
         public static void Reset(string prefsPath = null)
         {
+            if (Resetting != null)
+            {
+                Resetting();
+            }
             Lifecycle.Clear();
             Time.Reset();
             Input.Reset();

@@ -86,6 +86,11 @@ namespace UnityEngine
             return best;
         }
 
+        internal static void Forget(Collider2D c)
+        {
+            s_touching.RemoveWhere(p => p.Item1 == c || p.Item2 == c);
+        }
+
         internal static void Simulate(float dt)
         {
             foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody2D)))

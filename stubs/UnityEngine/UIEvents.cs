@@ -40,7 +40,8 @@ namespace UnityEngine.Events
         [SerializeField] internal string m_MethodName;
         [SerializeField] internal string m_StringArgument;
         [SerializeField] internal bool m_BoolArgument;
-        [SerializeField] internal Type m_ArgumentType;
+        // The argument type's name (String, Boolean), empty for none: a name survives Instantiate.
+        [SerializeField] internal string m_ArgumentType;
 
         internal void Invoke()
         {
@@ -48,8 +49,9 @@ namespace UnityEngine.Events
             {
                 return;
             }
-            Type[] types = m_ArgumentType == null ? Type.EmptyTypes : new[] { m_ArgumentType };
-            object[] args = m_ArgumentType == null ? null : new object[] { m_ArgumentType == typeof(string) ? (object)m_StringArgument : m_BoolArgument };
+            Type type = m_ArgumentType == typeof(string).Name ? typeof(string) : m_ArgumentType == typeof(bool).Name ? typeof(bool) : null;
+            Type[] types = type == null ? Type.EmptyTypes : new[] { type };
+            object[] args = type == null ? null : new object[] { type == typeof(string) ? (object)m_StringArgument : m_BoolArgument };
             m_Target.GetType().GetMethod(m_MethodName, types).Invoke(m_Target, args);
         }
     }

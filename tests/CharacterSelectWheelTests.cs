@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Character select (pages of characters, equipping one by flinging it onto the start node) and
+/// the lucky sling (the prize wheel and its payout), driven through the start's scene.
+/// </summary>
+public class CharacterSelectWheelTests : IDisposable
+{
+    static readonly string[] Set = { "monkey", "gorilla", "lemur", "baboon", "gibbon" };
+
+    readonly string m_save = Play.NewSave();
+
+    public void Dispose()
+    {
+        File.Delete(m_save);
+    }
+
+    /// <summary>
+    /// Boots with the gorilla unlocked, as a won prize leaves the save, and opens character select.
+    /// </summary>
+    void OpenCharacterSelect()
+    {
+        Play.Boot(m_save, () => PlayerPrefs.SetInt("gorilla", 1));
+        Assert.True(Host.Click("characters"));
+        Host.Advance(3f);
+    }
+
+    /// <summary>
+    /// The character of that template hanging on a character-select node in view.
+    /// </summary>
+    static Character OnPage(string id)
+    {
+        List<EntityBase>.Enumerator it;
+        Game.Entities.GetActiveEntities(EntityDefines.CHARACTER, out it);
+        while (it.MoveNext())
+        {
+            Character c = (Character)it.Current;
+            if (c.Template.Id == id && c.IsAttached && c.Node.Template.m_isCharSelectNode && Mathf.Abs(c.Position.x) < 4f)
+            {
+                return c;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Presses that character, pulls it down from its node and lets go so that it peaks at the target.
+    /// </summary>
+    static void Fling(Character c, Vector2 target)
+    {
+        Vector2 d = target - c.Position;
+        float g = -Physics2D.gravity.y * 7f;
+        float vy = Mathf.Sqrt(2f * g * (d.y + 0.5f));
+        Vector2 v = new Vector2(d.x / (vy / g), vy);
+        float pull = Mathf.Clamp(0.5f + (v.magnitude - 20f) / 20f * 3.25f, 0.6f, 3.75f);
+        Vector2 from = Camera.main.WorldToScreenPoint(c.Position);
+        Vector2 to = Camera.main.WorldToScreenPoint(c.Node.Position - v.normalized * pull);
+        Host.Press(from);
+        Host.Frame();
+        for (int i = 1; i <= 10; i++)
+        {
+            Host.Drag(Vector2.Lerp(from, to, i / 10f));
+            Host.Frame();
+        }
+        Host.Release();
+        Host.Advance(2f);
+    }
+
+    [Fact]
+    public void CharacterSelect_ShowsTheSetWithLockedOnesSilhouetted_AndFlingingOneOntoTheStartNodeEquipsIt()
+    {
+        OpenCharacterSelect();
+
+        string screen = Host.Show();
+        Assert.Contains("screen characterSelect", screen);
+        Assert.Contains("pageTitle: \"CHARSET/SIMIAN\"", screen);
+        Assert.Null(Game.Player);
+        foreach (string id in Set)
+        {
+            Character c = OnPage(id);
+            bool unlocked = id == "monkey" || id == "gorilla";
+            Assert.Equal(unlocked ? Character.SpecialModeType.NORMAL : Character.SpecialModeType.SILLOUETTE, c.SpecialMode);
+            Assert.Equal(unlocked ? GrabNode.Templates.CHAR_SELECT : GrabNode.Templates.CHAR_SELECT_LOCKED, c.Node.Template.Id);
+        }
+
+        Fling(OnPage("gorilla"), Game.Level.GetStartNode().Position);
+
+        Assert.Equal("gorilla", Game.Player.Template.Id);
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+        Assert.Equal("gorilla", Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+        screen = Host.Show();
+        Assert.Contains("characterName: \"CHAR/GORILLA\"", screen);
+        Assert.DoesNotContain("screen characterSelect", screen);
+        Assert.Empty(Host.Errors);
+
+        Host.Quit();
+        Play.Boot(m_save);
+        Assert.Equal("gorilla", Game.Player.Template.Id);
+    }
+
+    [Fact]
+    public void ALockedCharacter_CannotBeFlung()
+    {
+        OpenCharacterSelect();
+        Character lemur = OnPage("lemur");
+        GrabNode node = lemur.Node;
+
+        Fling(lemur, Game.Level.GetStartNode().Position);
+
+        Assert.Same(node, lemur.Node);
+        Assert.Null(Game.Player);
+        Assert.True(Game.Session.CharSelectMode);
+        Assert.Equal("", Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+    }
+
+    [Fact]
+    public void TheRightButton_ScrollsToTheNextSetWithAnUnlockedCharacter()
+    {
+        Play.Boot(m_save, () => PlayerPrefs.SetInt("gorilla", 1));
+        CharacterSet next = Game.Inventory.GetCharacterSet(1);
+        Assert.True(Game.Inventory.UnlockCharacter(next.GetCharacter(0)));
+        Assert.True(Host.Click("characters"));
+        Host.Advance(3f);
+        Assert.Contains("pageTitle: \"CHARSET/SIMIAN\"", Host.Show());
+
+        Assert.True(Host.Click("buttonRight"));
+        Host.Advance(2f);
+
+        Assert.Contains("pageTitle: \"" + next.DisplayName + "\"", Host.Show());
+        Assert.Equal(Character.SpecialModeType.NORMAL, OnPage(next.GetCharacter(0)).SpecialMode);
+        Assert.Equal(Character.SpecialModeType.SILLOUETTE, OnPage(next.GetCharacter(1)).SpecialMode);
+        Assert.Null(OnPage("gorilla"));
+    }
+
+    [Fact]
+    public void WithOnlyTheMonkeyUnlocked_TheTitleHasNoCharactersButton()
+    {
+        Play.Boot(m_save);
+
+        Assert.False(Host.Click("characters"));
+        Assert.Contains("screen title", Host.Show());
+    }
+
+    [Fact]
+    public void ASavedCharacterThatIsLocked_GivesTheMonkey()
+    {
+        Play.Boot(m_save, () => PlayerPrefs.SetString(GameSave.KeyString.SELECTED_CHAR.ToString(), "baboon"));
+
+        Assert.Equal("monkey", Game.Player.Template.Id);
+    }
+
+    /// <summary>
+    /// Plays a run of the given sessions' count so far, falls off and retries.
+    /// </summary>
+    void RetryAfterSession(int sessionsBefore)
+    {
+        Play.Boot(m_save);
+        Game.Stats.SetStat("sessions", sessionsBefore, true);
+        Play.FlingTo(Play.NodeAbove().Position);
+        Play.FallOff();
+        Assert.True(Host.Click("continueButton"));
+        Host.Advance(4f);
+    }
+
+    [Fact]
+    public void AfterTwoSessions_TheLuckySlingSpins_AndTheNodeLandedOnPaysItsCoins()
+    {
+        RetryAfterSession(1);
+        Assert.True(Game.Session.PrizeWheelMode);
+        Assert.Contains("screen prizeWheel", Host.Show());
+        LevelPrizeSpinner wheel = Game.Level.PrizeSpinner;
+
+        Play.FlingTo(Play.NodeAbove().Position);
+        Assert.Equal(GrabNode.Templates.PRIZE_WHEEL_LAUNCH, Game.Player.Node.Template.Id);
+        Assert.False(wheel.IsIdle);
+
+        Play.FlingTo(wheel.Position + new Vector2(0f, -3f), 0.5f);
+        Assert.Equal(GrabNode.Templates.GAME_PRIZE, Game.Player.Node.Template.Id);
+        int prize = int.Parse(wheel.GetWonPrize().ToString().Substring("COINS_".Length));
+        int coins = Game.Inventory.TotalCoins;
+        Host.Advance(3f);
+
+        Assert.Equal(coins + prize, Game.Inventory.TotalCoins);
+        Assert.Equal(coins + prize, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
+        Assert.True(Game.Save.FirstTimeEvents.IsTutorialEventRegistered(HintDefines.FIRST_PRIZE_WHEEL));
+        DateTime played = DateTime.Parse(Game.Save.GetStringValue(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME));
+        Assert.True((DateTime.Now - played).TotalMinutes < 1);
+        Assert.Equal(1f, Game.Stats.GetStatPersistent("luckySessions"));
+
+        Host.Advance(5f);
+        Assert.True(Game.Session.NormalMode);
+        Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
+        Assert.DoesNotContain("screen prizeWheel", Host.Show());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AfterOneSession_TheTitleIsTheNormalOne()
+    {
+        RetryAfterSession(0);
+
+        Assert.True(Game.Session.NormalMode);
+        Assert.DoesNotContain("screen prizeWheel", Host.Show());
+    }
+
+    [Theory]
+    [InlineData(6, true)]
+    [InlineData(4, false)]
+    public void AfterTheFirstSpin_TheLuckySlingIsDueAgainFiveMinutesLater(int minutesAgo, bool due)
+    {
+        Play.Boot(m_save, () =>
+        {
+            PlayerPrefs.SetString(GameSave.KeyString.FIRST_TIME_EVENTS.ToString(), "{\"" + HintDefines.FIRST_PRIZE_WHEEL + "\":1}");
+            PlayerPrefs.SetString(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME.ToString(), DateTime.Now.AddMinutes(-minutesAgo).ToString());
+        });
+
+        Assert.Equal(due, Game.Session.PrizeWheelMode);
+        Assert.Equal(due, Host.Show().Contains("screen prizeWheel"));
+    }
+}
