@@ -239,7 +239,7 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("screen purchases\n  text coins: \"500\"\n  text price: \"$0.99\"", screen);
         Assert.Contains("text coins: \"5,000\"", screen);
 
-        string log = Log(() => Click("buyButton"));
+        string log = Log(() => Click("buyButton0"));
 
         Assert.Contains("\"UI/BUY_FAIL_TITLE\": \"UI/BUY_FAIL_MSG\"", log);
         Assert.Equal(88888888, Game.Inventory.TotalCoins);
@@ -256,7 +256,7 @@ public class OptionsStoreOffersTests : IDisposable
         Click("purchases");
         AndroidInAppPurchaseManager.instance.TestPurchasesSucceed = true;
 
-        Click("buyButton");
+        Click("buyButton0");
 
         Assert.Equal(88888888 + 500, Game.Inventory.TotalCoins);
         Assert.Equal(88888888 + 500, Game.Save.GetIntValue(GameSave.KeyInt.COINS));

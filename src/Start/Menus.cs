@@ -67,7 +67,7 @@ internal static class Menus
             {
                 Build.UIChild(buy.gameObject, label).Add<Text>();
             }
-            Screens.Wire(Screens.Button(buy, "buyButton"), buy.Buy);
+            Screens.Wire(Screens.Button(buy, "buyButton" + i), buy.Buy);
         }
         UnityEventTools.AddBoolPersistentListener(Screens.Button(purchases, "closeButton").onClick, purchases.Dismiss, false);
     }

@@ -16,11 +16,6 @@ namespace UnityEngine
             set { Component c = this as Component; if (c != null) { c.gameObject.m_name = value; } else { m_name = value; } }
         }
 
-        public int GetInstanceID()
-        {
-            return m_instanceId;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             if ((object)original == null)

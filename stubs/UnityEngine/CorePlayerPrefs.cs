@@ -43,16 +43,6 @@ namespace UnityEngine
             s_values[key] = value ?? "";
         }
 
-        public static bool HasKey(string key)
-        {
-            return s_values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            s_values.Remove(key);
-        }
-
         // {"KEY": {"int": 1}, "OTHER": {"string": "x"}, ...}
         public static void Save()
         {

@@ -25,8 +25,6 @@ namespace UnityEngine
 
     public sealed class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-        public float bounciness;
     }
 
     public class Texture : Object

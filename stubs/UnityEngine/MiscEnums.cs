@@ -53,13 +53,6 @@ namespace UnityEngine
         ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
-    }
 }
 
 namespace UnityEngine.SocialPlatforms

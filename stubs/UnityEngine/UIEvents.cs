@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 
         internal List<Delegate> Calls { get { return m_Calls ?? (m_Calls = new List<Delegate>()); } }
 
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
-        }
-
         protected void InvokePersistent()
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
@@ -148,10 +143,8 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         static readonly EventFunction<ISubmitHandler> s_submit = (h, d) => h.OnSubmit(d);
-        static readonly EventFunction<IPointerClickHandler> s_click = (h, d) => h.OnPointerClick(d as PointerEventData);
 
         public static EventFunction<ISubmitHandler> submitHandler { get { return s_submit; } }
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_click; } }
 
         // Calls functor on each component of target that implements T (behaviours only when active and enabled).
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

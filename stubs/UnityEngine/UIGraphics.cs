@@ -8,14 +8,12 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -91,20 +89,16 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         [SerializeField] TextAnchor m_Alignment;
-        [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 
     public class Image : MaskableGraphic
     {
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class RawImage : MaskableGraphic
