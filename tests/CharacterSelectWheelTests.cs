@@ -47,29 +47,6 @@ public class CharacterSelectWheelTests : IDisposable
         return null;
     }
 
-    /// <summary>
-    /// Presses that character, pulls it down from its node and lets go so that it peaks at the target.
-    /// </summary>
-    static void Fling(Character c, Vector2 target)
-    {
-        Vector2 d = target - c.Position;
-        float g = -Physics2D.gravity.y * 7f;
-        float vy = Mathf.Sqrt(2f * g * (d.y + 0.5f));
-        Vector2 v = new Vector2(d.x / (vy / g), vy);
-        float pull = Mathf.Clamp(0.5f + (v.magnitude - 20f) / 20f * 3.25f, 0.6f, 3.75f);
-        Vector2 from = Camera.main.WorldToScreenPoint(c.Position);
-        Vector2 to = Camera.main.WorldToScreenPoint(c.Node.Position - v.normalized * pull);
-        Host.Press(from);
-        Host.Frame();
-        for (int i = 1; i <= 10; i++)
-        {
-            Host.Drag(Vector2.Lerp(from, to, i / 10f));
-            Host.Frame();
-        }
-        Host.Release();
-        Host.Advance(2f);
-    }
-
     [Fact]
     public void CharacterSelect_ShowsTheSetWithLockedOnesSilhouetted_AndFlingingOneOntoTheStartNodeEquipsIt()
     {
@@ -87,7 +64,7 @@ public class CharacterSelectWheelTests : IDisposable
             Assert.Equal(unlocked ? GrabNode.Templates.CHAR_SELECT : GrabNode.Templates.CHAR_SELECT_LOCKED, c.Node.Template.Id);
         }
 
-        Fling(OnPage("gorilla"), Game.Level.GetStartNode().Position);
+        Play.Fling(OnPage("gorilla"), Game.Level.GetStartNode().Position, 2f);
 
         Assert.Equal("gorilla", Game.Player.Template.Id);
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
@@ -109,7 +86,7 @@ public class CharacterSelectWheelTests : IDisposable
         Character lemur = OnPage("lemur");
         GrabNode node = lemur.Node;
 
-        Fling(lemur, Game.Level.GetStartNode().Position);
+        Play.Fling(lemur, Game.Level.GetStartNode().Position, 2f);
 
         Assert.Same(node, lemur.Node);
         Assert.Null(Game.Player);

@@ -27,28 +27,9 @@ public class DialogsServicesTests : IDisposable
         PlayerPrefs.SetString("STATS", stats);
     }
 
-    /// <summary>
-    /// What the game and the phone stand-ins log while the action runs.
-    /// </summary>
-    static string Logged(Action action)
-    {
-        TextWriter was = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(was);
-        }
-        return log.ToString();
-    }
-
     static string Escape()
     {
-        return Logged(() =>
+        return Play.Logged(() =>
         {
             Host.Key(KeyCode.Escape);
             Host.Advance(1f);
@@ -135,7 +116,7 @@ public class DialogsServicesTests : IDisposable
         Play.FlingTo(Play.NodeAbove().Position);
         Play.FallOff();
 
-        string log = Logged(() =>
+        string log = Play.Logged(() =>
         {
             Host.Click("continueButton");
             Host.Advance(4f);
@@ -155,7 +136,7 @@ public class DialogsServicesTests : IDisposable
         Assert.True(Host.Click("photoButton"));
         Host.Advance(1f);
         Assert.Contains("screen photoDialog", Host.Show());
-        string log = Logged(() => Host.Click("sharePhotoButton"));
+        string log = Play.Logged(() => Host.Click("sharePhotoButton"));
 
         Assert.Contains("Phone: share \"GAME/SHARE_CHARACTERSET_MSG\" with a 640x1136 image", log);
         Escape();
@@ -186,7 +167,7 @@ public class DialogsServicesTests : IDisposable
         Assert.True(Host.Click("shareButton"));
         Host.Advance(1f);
         Assert.Contains("screen photoDialog", Host.Show());
-        string log = Logged(() => Host.Click("sharePhotoButton"));
+        string log = Play.Logged(() => Host.Click("sharePhotoButton"));
 
         Assert.Contains("Phone: share \"GAME/SHARE_CHARACTER_MSG\" with a 640x1136 image", log);
     }
@@ -269,7 +250,7 @@ public class DialogsServicesTests : IDisposable
         Play.Boot(m_save);
         Host.Advance(1f);
 
-        string log = Logged(() =>
+        string log = Play.Logged(() =>
         {
             foreach (string id in new[] { "gorilla", "lemur", "baboon", "gibbon" })
             {
@@ -287,7 +268,7 @@ public class DialogsServicesTests : IDisposable
     {
         Play.Boot(m_save, () => Returning("{}"));
 
-        string log = Logged(() => PachinkoDrop(1f));
+        string log = Play.Logged(() => PachinkoDrop(1f));
 
         Assert.Contains("UnlockAchievementById YOUR_ACHIEVEMENT_ID_PACHINKO_LOSE", log);
     }

@@ -20,25 +20,6 @@ public class OptionsStoreOffersTests : IDisposable
         File.Delete(m_save);
     }
 
-    /// <summary>
-    /// What the phone is asked to do, as the program writes it out.
-    /// </summary>
-    static string Log(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
-
     static void Click(string button, float wait = 1f)
     {
         Assert.True(Host.Click(button), "no active button " + button);
@@ -81,7 +62,7 @@ public class OptionsStoreOffersTests : IDisposable
         Host.Slide("notificationsToggle", 0f);
         Assert.Equal(GameSave.NotificationState.DECLINED_NEVER_REQUESTED, Game.Save.GetNotificationState());
 
-        string log = Log(() => Host.Slide("notificationsToggle", 1f));
+        string log = Play.Logged(() => Host.Slide("notificationsToggle", 1f));
         Assert.Contains("RegisterForNotifications", log);
         Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
         Host.Advance(1f);
@@ -94,7 +75,7 @@ public class OptionsStoreOffersTests : IDisposable
         Play.Boot(m_save);
         Click("options");
 
-        string log = Log(() =>
+        string log = Play.Logged(() =>
         {
             Host.Click("newsButton");
             Host.Click("privacyButton");
@@ -114,10 +95,10 @@ public class OptionsStoreOffersTests : IDisposable
         Click("options", 0.2f);
         Assert.False(Game.GameServices.IsLoggedIn());
 
-        Assert.DoesNotContain("ShowLeaderBoardsUI", Log(() => Click("leaderboardsButton")));
+        Assert.DoesNotContain("ShowLeaderBoardsUI", Play.Logged(() => Click("leaderboardsButton")));
         Assert.True(Game.GameServices.IsLoggedIn());
 
-        Assert.Contains("ShowLeaderBoardsUI", Log(() => Host.Click("leaderboardsButton")));
+        Assert.Contains("ShowLeaderBoardsUI", Play.Logged(() => Host.Click("leaderboardsButton")));
     }
 
     [Fact]
@@ -179,16 +160,7 @@ public class OptionsStoreOffersTests : IDisposable
     /// </summary>
     static void PullDown(Character c)
     {
-        Vector2 from = Camera.main.WorldToScreenPoint(c.Position);
-        Vector2 to = Camera.main.WorldToScreenPoint(c.Node.Position - new Vector2(0f, 3f));
-        Host.Press(from);
-        Host.Frame();
-        for (int i = 1; i <= 10; i++)
-        {
-            Host.Drag(Vector2.Lerp(from, to, i / 10f));
-            Host.Frame();
-        }
-        Host.Release();
+        Play.Drag(c.Position, c.Node.Position - new Vector2(0f, 3f));
         Host.Advance(2f);
     }
 
@@ -239,7 +211,7 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("screen purchases\n  text coins: \"500\"\n  text price: \"$0.99\"", screen);
         Assert.Contains("text coins: \"5,000\"", screen);
 
-        string log = Log(() => Click("buyButton0"));
+        string log = Play.Logged(() => Click("buyButton0"));
 
         Assert.Contains("\"UI/BUY_FAIL_TITLE\": \"UI/BUY_FAIL_MSG\"", log);
         Assert.Equal(88888888, Game.Inventory.TotalCoins);
@@ -349,7 +321,7 @@ public class OptionsStoreOffersTests : IDisposable
         OfferManager.OfferBase offer = Offer;
         int coins = Game.Inventory.SessionCoins;
 
-        string log = Log(() => Click("button", 0.5f));
+        string log = Play.Logged(() => Click("button", 0.5f));
         Assert.Contains("HeyZap Show", log);
         Assert.True(Game.AdManager.IsShowingInterstitial());
         Assert.Contains("button continueButton (disabled)", Host.Show());
@@ -394,7 +366,7 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("purchaseCoinsOriginal: \"500\"", Host.Show());
         int coins = Game.Inventory.TotalCoins;
 
-        Assert.Contains("UI/BUY_FAIL_MSG", Log(() => Click("button")));
+        Assert.Contains("UI/BUY_FAIL_MSG", Play.Logged(() => Click("button")));
         Assert.Equal(coins, Game.Inventory.TotalCoins);
 
         AndroidInAppPurchaseManager.instance.TestPurchasesSucceed = true;

@@ -40,16 +40,7 @@ public class PachinkoTests : IDisposable
     /// </summary>
     static float Launch(float dx)
     {
-        Vector2 from = Camera.main.WorldToScreenPoint(Game.Player.Position);
-        Vector2 to = Camera.main.WorldToScreenPoint(Game.Player.Node.Position + new Vector2(dx, -3.75f));
-        Host.Press(from);
-        Host.Frame();
-        for (int i = 1; i <= 10; i++)
-        {
-            Host.Drag(Vector2.Lerp(from, to, i / 10f));
-            Host.Frame();
-        }
-        Host.Release();
+        Play.Drag(Game.Player.Position, Game.Player.Node.Position + new Vector2(dx, -3.75f));
         float lowest = 1f;
         for (int i = 0; i < 300; i++)
         {

@@ -34,13 +34,21 @@ internal static class Play
     /// </summary>
     internal static void Pull(Vector2 world)
     {
-        Vector2 handle = Host.ScreenPointOf("grabHandle");
-        Vector2 to = Camera.main.WorldToScreenPoint(world);
-        Host.Press(handle);
+        Drag(Camera.main.ScreenToWorldPoint(Host.ScreenPointOf("grabHandle")), world);
+    }
+
+    /// <summary>
+    /// Presses at one world point, drags the pointer to another in ten frames and lets go.
+    /// </summary>
+    internal static void Drag(Vector2 fromWorld, Vector2 toWorld)
+    {
+        Vector2 from = Camera.main.WorldToScreenPoint(fromWorld);
+        Vector2 to = Camera.main.WorldToScreenPoint(toWorld);
+        Host.Press(from);
         Host.Frame();
         for (int i = 1; i <= 10; i++)
         {
-            Host.Drag(Vector2.Lerp(handle, to, i / 10f));
+            Host.Drag(Vector2.Lerp(from, to, i / 10f));
             Host.Frame();
         }
         Host.Release();
@@ -48,18 +56,44 @@ internal static class Play
     }
 
     /// <summary>
-    /// Flings the character from its node so that it peaks at the target, then waits.
+    /// What the game and the stand-ins write out while the action runs.
+    /// </summary>
+    internal static string Logged(Action action)
+    {
+        TextWriter was = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(was);
+        }
+        return log.ToString();
+    }
+
+    /// <summary>
+    /// Flings the player from its node so that it peaks at the target, then waits.
     /// </summary>
     internal static void FlingTo(Vector2 target, float wait = 1.5f)
     {
-        Character c = Game.Player;
+        Fling(Game.Player, target, wait);
+    }
+
+    /// <summary>
+    /// Presses a character hanging on a node, pulls so that it peaks at the target, lets go and waits.
+    /// </summary>
+    internal static void Fling(Character c, Vector2 target, float wait)
+    {
         Vector2 d = target - c.Position;
         float g = -Physics2D.gravity.y * 7f;
         float vy = Mathf.Sqrt(2f * g * Mathf.Max(d.y + 0.5f, 1f));
         Vector2 v = new Vector2(d.x / (vy / g), vy);
         // The jump mapping turns a pull of 0.5 to 3.75 into a speed of 20 to 40.
         float pull = Mathf.Clamp(0.5f + (v.magnitude - 20f) / 20f * 3.25f, 0.6f, 3.75f);
-        Pull(c.Node.Position - v.normalized * pull);
+        Drag(c.Position, c.Node.Position - v.normalized * pull);
         Host.Advance(wait);
     }
 
