@@ -372,7 +372,7 @@ public class Level : MonoBehaviour
     public void InitSession()
     {
         InitSessionCommon();
-        // Taken through the property, so the debug override and ONCE mode (-1) reach the spawner
+        // Taken through the property, so the debug override and ENDLESS mode (-1) reach the spawner
         // too.
         m_levelProgressLastPlayed = LevelProgress;
         m_spawner.InitSession(LevelProgress, true);

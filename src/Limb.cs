@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves one character limb: LAZY limbs hang on a distance joint, STIFF limbs follow a sprung point
+/// Moves one character limb: PHYSICS limbs hang on a distance joint, STIFF limbs follow a sprung point
 /// that trails a target below the joint.
 /// </summary>
 public class Limb : MonoBehaviour
