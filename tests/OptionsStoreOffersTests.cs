@@ -288,14 +288,7 @@ public class OptionsStoreOffersTests : IDisposable
     /// </summary>
     static void ClimbAndFall()
     {
-        Play.FlingTo(Play.NodeAbove().Position);
-        Game.Stats.SetStat("sessions", 3, true);
-        Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
-        while (Game.Session.Score.Distance <= 40)
-        {
-            Play.FlingTo(Play.NodeAbove().Position);
-        }
-        Play.FallOff(6f);
+        Play.ClimbPastFortyAndFall();
         Assert.Equal(OfferDefines.REVIVE_FOR_COINS, Offer.Id);
     }
 

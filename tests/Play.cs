@@ -129,6 +129,22 @@ internal static class Play
     }
 
     /// <summary>
+    /// As a player past the first sessions and the first prize wheel, who is offered end-of-run
+    /// offers: climbs past a distance of 40, then falls and waits for the results and the offer.
+    /// </summary>
+    internal static void ClimbPastFortyAndFall()
+    {
+        FlingTo(NodeAbove().Position);
+        Game.Stats.SetStat("sessions", 3, true);
+        Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
+        while (Game.Session.Score.Distance <= 40)
+        {
+            FlingTo(NodeAbove().Position);
+        }
+        FallOff(6f);
+    }
+
+    /// <summary>
     /// Flings the character off the side of the screen, to fall below the camera.
     /// </summary>
     internal static void FallOff(float wait = 3f)

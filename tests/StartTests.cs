@@ -134,15 +134,7 @@ public class StartTests : IDisposable
     public void ReviveForCoins_SpendsTheCoins_AndPutsTheCharacterBackOnTheReviveNode()
     {
         Play.Boot(m_save);
-        Play.FlingTo(Play.NodeAbove().Position);
-        // A player past the first sessions and the first prize wheel is offered end-of-run offers.
-        Game.Stats.SetStat("sessions", 3, true);
-        Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
-        while (Game.Session.Score.Distance <= 40)
-        {
-            Play.FlingTo(Play.NodeAbove().Position);
-        }
-        Play.FallOff(6f);
+        Play.ClimbPastFortyAndFall();
         Assert.Contains("reviveCost: \"50\"", Host.Show());
 
         Assert.True(Host.Click("button"));
