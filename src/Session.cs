@@ -422,12 +422,12 @@ public class Session
         {
             Score.Submit();
             if (Score.Distance > 300) {
-                Game.GameServices.ReportAchievement("YOUR_ACHIEVEMENT_ID_DISTANCE");
+                Game.GameServices.ReportAchievement(GooglePlayAchievementIds.PASS_300);
             }
 
             Game.Stats.AdjustStat("totalDist", Score.Distance);
             if (Game.Stats.GetStatPersistent("totalDist") > 20000) {
-                Game.GameServices.ReportAchievement("YOUR_ACHIEVEMENT_ID_TOTAL_DISTANCE");
+                Game.GameServices.ReportAchievement(GooglePlayAchievementIds.TOTAL_DISTANCE_20K);
             }
         }
 
@@ -511,7 +511,7 @@ public class Session
             Game.Camera.SetTarget(Game.Level.CamTargetPachinkoLose, false);
             Game.UI.Pachinko.StopDrumroll();
             Game.UI.Pachinko.PlayLoseSounds();
-            Game.GameServices.ReportAchievement("YOUR_ACHIEVEMENT_ID_PACHINKO_LOSE");
+            Game.GameServices.ReportAchievement(GooglePlayAchievementIds.NO_PRIZE);
         }
 
         Game.Stats.AdjustStat("pachinkoSessions", 1);

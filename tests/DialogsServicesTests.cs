@@ -270,7 +270,7 @@ public class DialogsServicesTests : IDisposable
 
         string log = Play.Logged(() => PachinkoDrop(1f));
 
-        Assert.Contains("UnlockAchievementById YOUR_ACHIEVEMENT_ID_PACHINKO_LOSE", log);
+        Assert.Contains("UnlockAchievementById " + GooglePlayAchievementIds.NO_PRIZE, log);
     }
 
     [Fact]
