@@ -155,20 +155,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                m = Min(m, values[i]);
-            }
-            return m;
-        }
-
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
