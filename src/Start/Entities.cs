@@ -30,7 +30,7 @@ internal static class Entities
                 Type(EntityDefines.CHARACTER, CharacterPrefab(), CharacterTemplates(Holder(go, EntityDefines.CHARACTER), gib)),
                 Type(EntityDefines.GRAB_NODE, GrabNodePrefab(), NodeTemplates(Holder(go, EntityDefines.GRAB_NODE))),
                 Type(EntityDefines.COLLECTIBLE, CoinPrefab(), new object[] {
-                    Build.Child(Holder(go, EntityDefines.COLLECTIBLE), Collectible.Templates.COIN).Add<CollectibleTemplate>("m_sprite", Build.Blank, "m_collectParticle", "coinCollect") }),
+                    Build.Child(Holder(go, EntityDefines.COLLECTIBLE), Collectible.Templates.COIN).Add<CollectibleTemplate>("m_sprite", Build.Art("coin"), "m_collectParticle", "coinCollect") }),
                 Type(EntityDefines.GIB, GibPrefab(), new object[] { gib }),
                 Type(EntityDefines.OBSTACLE, HazardPrefab(), new object[] {
                     Build.Child(Holder(go, EntityDefines.OBSTACLE), "tplSpikes").Add<LevelDecorationTemplate>() }),
@@ -57,7 +57,7 @@ internal static class Entities
         for (int i = 0; i < ids.Length; i++)
         {
             GameObject t = Build.Child(holder, ids[i]);
-            t.Add<SpriteRenderer>("sprite", Build.Blank);
+            t.Add<SpriteRenderer>("sprite", Build.Art("character " + ids[i]));
             Build.Child(t, CharacterTemplate.OBJ_NAME_FACE, 0f, 0.2f).Add<SpriteRenderer>("sprite", Build.Blank);
             Build.Child(t, "mouth", 0f, -0.2f).Add<SpriteRenderer>("sprite", Build.Blank);
             Build.Child(t, "eyeBacking", 0f, 0.3f).Add<SpriteRenderer>("sprite", Build.Blank);
@@ -116,13 +116,14 @@ internal static class Entities
             GrabNode.Templates.CHAR_SELECT, GrabNode.Templates.CHAR_SELECT_LOCKED, GrabNode.Templates.CREDITS,
             GrabNode.Templates.PRIZE_WHEEL_LAUNCH, GrabNode.Templates.GAME_PRIZE, GrabNode.Templates.PRIZE_WON,
             GrabNode.Templates.REVIVE, GrabNode.Templates.LEVEL_COMPLETE };
+        string[] kinds = { "start", "regular", "fast", "prize", "character select", "locked", "credits", "launch", "wheel prize", "prize won", "revive", "closing" };
         object[] templates = new object[ids.Length];
         for (int i = 0; i < ids.Length; i++)
         {
             string id = ids[i];
             bool menu = id != GrabNode.Templates.REGULAR && id != GrabNode.Templates.FAST && id != GrabNode.Templates.REVIVE;
             templates[i] = Build.Child(holder, id).Add<GrabNodeTemplate>(
-                "m_sprite", Build.Blank, "m_lightSprite", Build.Blank, "m_backingSprite", Build.Blank,
+                "m_sprite", Build.Art("node " + kinds[i]), "m_lightSprite", Build.Blank, "m_backingSprite", Build.Blank,
                 "m_isPrizeNode", id == GrabNode.Templates.PRIZE,
                 "m_hangTime", menu ? 0f : 3f,
                 "m_retracts", !menu,
@@ -142,7 +143,7 @@ internal static class Entities
         node.Add<CircleCollider2D>("radius", 0.6f, "isTrigger", true);
         GameObject light = Build.Child(go, "light");
         light.Add<SpriteRenderer>();
-        return go.Add<GrabNode>("m_node", node.GetComponent<SpriteRenderer>(), "m_light", light,
+        return go.Add<GrabNode>("m_node", node.GetComponent<SpriteRenderer>(), "m_light", light, "m_disabledSprite", Build.Art("node retracted"),
             "m_bounceUp", Build.Curve(go, "bounceUp", new Keyframe(0f, 0f), new Keyframe(1f, 1f)),
             "m_bounceDown", Build.Curve(go, "bounceDown", new Keyframe(0f, 1f), new Keyframe(1f, 0f)),
             "m_bounceUpShadow", Build.Curve(go, "bounceUpShadow", new Keyframe(0f, 0f), new Keyframe(1f, 1f))).Fill();
@@ -175,7 +176,7 @@ internal static class Entities
         go.layer = LayerMask.NameToLayer("Death");
         go.tag = "Death";
         go.Add<BoxCollider2D>("size", new Vector2(1.5f, 0.5f), "isTrigger", true);
-        Build.Child(go, "sprite").Add<SpriteRenderer>();
+        Build.Child(go, "sprite").Add<SpriteRenderer>("sprite", Build.Art("spikes"));
         return go.Add<LevelDecoration>().Fill();
     }
 }

@@ -63,7 +63,7 @@ internal static class Pachinko
     {
         GameObject go = Build.Prefab(PEG);
         go.Add<CircleCollider2D>("radius", 0.25f);
-        ObstaclePachinkoPeg peg = go.Add<ObstaclePachinkoPeg>("m_front", Build.Child(go, "front").Add<SpriteRenderer>("sprite", Build.Blank));
+        ObstaclePachinkoPeg peg = go.Add<ObstaclePachinkoPeg>("m_front", Build.Child(go, "front").Add<SpriteRenderer>("sprite", Build.Art("peg")));
         return Build.Data<EntityManager.EntityType>("m_type", PEG, "m_prefab", peg, "m_templates", new object[0]);
     }
 

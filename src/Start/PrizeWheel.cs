@@ -13,7 +13,7 @@ internal static class PrizeWheel
     {
         GameObject templates = Build.Child(manager, TYPE + "Templates").Inactive();
         GameObject go = Build.Prefab("prizeSpinner");
-        Build.Child(go, "wheel").Add<SpriteRenderer>("sprite", Build.Blank);
+        Build.Child(go, "wheel").Add<SpriteRenderer>("sprite", Build.Art("prize wheel"));
         return Build.Data<EntityManager.EntityType>("m_type", TYPE,
             "m_prefab", go.Add<LevelPrizeSpinner>("m_nodeType", GrabNode.Templates.GAME_PRIZE).Fill(),
             "m_templates", new object[] { Build.Child(templates, TEMPLATE).Add<LevelPrizeSpinnerTemplate>() });

@@ -274,6 +274,16 @@ namespace UnityEngine
                     }
                 }
             }
+            // Then what the camera sees: each sprite named after what it stands for, at its screen point.
+            Camera cam = Camera.main;
+            foreach (SpriteRenderer r in cam != null ? (SpriteRenderer[])Object.FindObjectsOfType(typeof(SpriteRenderer)) : new SpriteRenderer[0])
+            {
+                Vector3 s = cam.WorldToScreenPoint(r.transform.position);
+                if (r.enabled && r.sprite != null && !string.IsNullOrEmpty(r.sprite.name) && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height)
+                {
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, "world {0} at {1:0} {2:0}\n", r.sprite.name, s.x, s.y));
+                }
+            }
             return sb.ToString();
         }
 
