@@ -16,16 +16,16 @@ internal static class Play
 
     /// <summary>
     /// Starts the program on the given save and waits until the character hangs on the start
-    /// node. setup runs on the save before the scene loads.
+    /// node. setup runs on the save before the scene loads; endless starts the endless mode.
     /// </summary>
-    internal static void Boot(string save, Action setup = null)
+    internal static void Boot(string save, Action setup = null, bool endless = false)
     {
         Host.Reset(save);
         if (setup != null)
         {
             setup();
         }
-        Scene.Load();
+        Scene.Load(endless);
         Host.Advance(3f);
     }
 

@@ -164,4 +164,36 @@ public class StartTests : IDisposable
         Assert.Contains("levelNumber: \"1\"", Host.Show());
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
     }
+
+    [Fact]
+    public void Endless_CountsTheDistanceUp_SavesANewBestWithItsBonus_AndTheNextRunPassesIt()
+    {
+        Play.Boot(m_save, null, true);
+        Play.FlingTo(Play.NodeAbove().Position);
+        Assert.Contains("score: \"" + Game.Session.Score.Distance + "\"", Host.Show());
+        Play.FlingTo(Play.NodeAbove().Position);
+        int best = Game.Session.Score.Distance;
+        Play.FallOff(8f);
+
+        string results = Host.Show();
+        Assert.Contains("newBestAmount: \"" + best + "\"", results);
+        Assert.Contains("newBestIncrease: \"+" + Game.Scoreboard.GetNewBestBonus() + "\"", results);
+        Assert.Equal(best, PlayerPrefs.GetInt("BEST_SCORE"));
+        Assert.True(Host.Click("continueButton"));
+        Host.Advance(4f);
+        Play.FlingTo(Play.NodeAbove().Position);
+        Assert.Contains("scoreBest: \"" + best + "\"", Host.Show());
+        while (Game.Session.Score.Distance <= best)
+        {
+            Play.FlingTo(Play.NodeAbove().Position);
+        }
+        Assert.Contains((UIScoreboardRecord[])UnityEngine.Object.FindObjectsOfType(typeof(UIScoreboardRecord)), r => r.name == "myScore" && r.Beaten);
+        // Past the first level's length, the run goes on with no closing node.
+        while (Game.Session.Score.Distance <= 60)
+        {
+            Play.FlingTo(Play.NodeAbove().Position);
+            Assert.NotEqual(GrabNode.Templates.LEVEL_COMPLETE, Game.Player.Node.Template.Id);
+        }
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -7,11 +7,11 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         Host.Reset();
         Host.RunLoadMethods(typeof(Game).Assembly);
-        Scene.Load();
+        Scene.Load(args.Length > 0 && args[0] == "endless");
         Host.Run(Console.In, Console.Out);
     }
 }

@@ -12,10 +12,13 @@ public static class Scene
     internal const string CHARACTER_SET = "simian";
     internal const string SECOND_SET = "marsupial";
 
-    public static void Load()
+    /// <summary>
+    /// Endless builds the game in its endless progress mode, with the endless results screen.
+    /// </summary>
+    public static void Load(bool endless = false)
     {
         Physics();
-        Game game = GamePrefab();
+        Game game = GamePrefab(endless);
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -36,7 +39,7 @@ public static class Scene
         }
     }
 
-    static Game GamePrefab()
+    static Game GamePrefab(bool endless)
     {
         GameObject go = Build.Prefab("game");
 
@@ -57,7 +60,8 @@ public static class Scene
         Game game = go.Add<Game>(
             "m_soundPrefab", Audio.MasterAudioPrefab(),
             "m_entitiesPrefab", Entities.Prefab(),
-            "m_uiPrefab", Screens.Prefab(),
+            "m_uiPrefab", Screens.Prefab(endless),
+            "m_levelProgressMode", endless ? Game.LevelProgressMode.ENDLESS : Game.LevelProgressMode.LEVELS,
             "m_cameraPrefab", CameraPrefab(),
             "m_levelPrefab", LevelPrefab.Prefab(),
             "m_slowMo", slowMo,

@@ -9,7 +9,7 @@ using UnityEditor.Events;
 /// </summary>
 internal static class Screens
 {
-    internal static UI Prefab()
+    internal static UI Prefab(bool endless)
     {
         GameObject go = Build.Prefab("ui");
         go.AddComponent<RectTransform>();
@@ -26,7 +26,7 @@ internal static class Screens
             ((Component)title.Get(arrows)).gameObject.Add<CanvasGroup>();
         }
         UIInGame inGame = Screen<UIInGame>(canvas, "inGame", false);
-        UIResultsLevels results = Screen<UIResultsLevels>(canvas, "results", false);
+        UIResults results = endless ? Screen<UIResultsEndless>(canvas, "results", false) : Screen<UIResultsLevels>(canvas, "results", false);
         UIPachinko pachinko = Screen<UIPachinko>(canvas, "pachinko", false);
         UIOptions options = Screen<UIOptions>(canvas, "options", false);
         UICredits credits = Screen<UICredits>(canvas, "credits", false);
