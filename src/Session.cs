@@ -70,6 +70,7 @@ public class Session
         m_sessionEndTimer = 0.0f;
         m_sessionTime = 0.0f;
         m_state = SessionState.READY;
+        m_reviveNode = null;
 
         Game.Stats.InitSession();
         m_score.InitSession();

@@ -67,7 +67,12 @@ public class StartTests : IDisposable
     [Fact]
     public void Climbing_SpawnsTheLevelAbove_CountsDownTheDistance_AndTheClosingNodeCompletesTheLevel()
     {
-        Play.Boot(m_save);
+        Play.Boot(m_save, () => PlayerPrefs.SetString(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME.ToString(), DateTime.Now.ToString()));
+        // A death that is offered the revive first: its revive point is not offered to the completed run.
+        Play.ClimbPastFortyAndFall();
+        Assert.Contains("reviveCost: \"50\"", Host.Show());
+        Assert.True(Host.Click("continueButton"));
+        Host.Advance(4f);
         Assert.Contains("levelNumber: \"0\"", Host.Show());
 
         Play.FlingTo(Play.NodeAbove().Position);
@@ -81,6 +86,7 @@ public class StartTests : IDisposable
         Assert.Equal(LevelResult.SUCCESS, Game.Session.CurrentLevelResult);
         Assert.Equal(1, Game.Level.LevelProgress);
         Assert.Contains("resultText: \"COMPLETED!\"", Host.Show());
+        Assert.DoesNotContain("reviveCost", Host.Show());
         Assert.Empty(Host.Errors);
     }
 
