@@ -54,7 +54,7 @@ public class CharacterSelectWheelTests : IDisposable
 
         string screen = Host.Show();
         Assert.Contains("screen characterSelect", screen);
-        Assert.Contains("pageTitle: \"CHARSET/SIMIAN\"", screen);
+        Assert.Contains("pageTitle: \"Simians\"", screen);
         Assert.Null(Game.Player);
         foreach (string id in Set)
         {
@@ -70,7 +70,7 @@ public class CharacterSelectWheelTests : IDisposable
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
         Assert.Equal("gorilla", Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
         screen = Host.Show();
-        Assert.Contains("characterName: \"CHAR/GORILLA\"", screen);
+        Assert.Contains("characterName: \"Gorilla\"", screen);
         Assert.DoesNotContain("screen characterSelect", screen);
         Assert.Empty(Host.Errors);
 
@@ -102,12 +102,12 @@ public class CharacterSelectWheelTests : IDisposable
         Assert.True(Game.Inventory.UnlockCharacter(next.GetCharacter(0)));
         Assert.True(Host.Click("characters"));
         Host.Advance(3f);
-        Assert.Contains("pageTitle: \"CHARSET/SIMIAN\"", Host.Show());
+        Assert.Contains("pageTitle: \"Simians\"", Host.Show());
 
         Assert.True(Host.Click("buttonRight"));
         Host.Advance(2f);
 
-        Assert.Contains("pageTitle: \"" + next.DisplayName + "\"", Host.Show());
+        Assert.Contains("pageTitle: \"Marsupials\"", Host.Show());
         Assert.Equal(Character.SpecialModeType.NORMAL, OnPage(next.GetCharacter(0)).SpecialMode);
         Assert.Equal(Character.SpecialModeType.SILLOUETTE, OnPage(next.GetCharacter(1)).SpecialMode);
         Assert.Null(OnPage("gorilla"));

@@ -59,8 +59,8 @@ public class DialogsServicesTests : IDisposable
     {
         Play.Boot(m_save, () => Returning("{\"luckySessions\":2}"));
         string screen = Host.Show();
-        Assert.Contains("title: \"GAME/NOTIFICATION_REQ_TITLE\"", screen);
-        Assert.Contains("label: \"GAME/NOTIFICATION_REQ_NO\"", screen);
+        Assert.Contains("title: \"Stay in touch?\"", screen);
+        Assert.Contains("label: \"No thanks\"", screen);
         Assert.DoesNotContain("Application.Quit", Escape());
 
         Assert.True(Host.Click("button0"));
@@ -122,7 +122,7 @@ public class DialogsServicesTests : IDisposable
             Host.Advance(4f);
         });
 
-        Assert.Contains("Phone: rate dialog \"RATE_OUR_GAME\"", log);
+        Assert.Contains("Phone: rate dialog \"Rate our game\"", log);
         Assert.Equal(80, Game.Save.GetIntValue(GameSave.KeyInt.NEXT_RATE_US_PROMPT));
     }
 
@@ -138,7 +138,7 @@ public class DialogsServicesTests : IDisposable
         Assert.Contains("screen photoDialog", Host.Show());
         string log = Play.Logged(() => Host.Click("sharePhotoButton"));
 
-        Assert.Contains("Phone: share \"GAME/SHARE_CHARACTERSET_MSG\" with a 640x1136 image", log);
+        Assert.Contains("Phone: share \"I have 2 of the 5 Simians!\" with a 640x1136 image", log);
         Escape();
         string screen = Host.Show();
         Assert.DoesNotContain("screen photoDialog", screen);
@@ -169,7 +169,7 @@ public class DialogsServicesTests : IDisposable
         Assert.Contains("screen photoDialog", Host.Show());
         string log = Play.Logged(() => Host.Click("sharePhotoButton"));
 
-        Assert.Contains("Phone: share \"GAME/SHARE_CHARACTER_MSG\" with a 640x1136 image", log);
+        Assert.Contains("Phone: share \"I just won Baboon!\" with a 640x1136 image", log);
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using I2.Loc;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +15,6 @@ public class OptionsStoreOffersTests : IDisposable
     public void Dispose()
     {
         AndroidInAppPurchaseManager.instance.TestPurchasesSucceed = false;
-        LocalizationManager.CurrentLanguageCode = "en";
         File.Delete(m_save);
     }
 
@@ -56,7 +54,7 @@ public class OptionsStoreOffersTests : IDisposable
         Host.Slide("notificationsToggle", 1f);
         Host.Advance(1f);
         Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
-        Assert.Contains("title: \"UI/HOW_TO_NOTIFICATIONS_TITLE\"", Host.Show());
+        Assert.Contains("title: \"Notifications are off\"", Host.Show());
         Click("button0");
 
         Host.Slide("notificationsToggle", 0f);
@@ -102,17 +100,32 @@ public class OptionsStoreOffersTests : IDisposable
     }
 
     [Fact]
-    public void LanguageSelect_SetsTheLanguage_AndBackReturnsToOptions()
+    public void LanguageSelect_FrenchSetsTheNextTexts_IsKeptThroughARestart_AndEnglishTurnsThemBack()
     {
         Play.Boot(m_save);
+        Assert.Contains("characterName: \"Monkey\"", Host.Show());
         Click("options");
         Click("languageButton");
+        Assert.DoesNotContain("button de", Host.Show());
 
         Click("fr");
         Click("backButton");
+        Host.Slide("notificationsToggle", 1f);
+        Host.Advance(1f);
+        Assert.Contains("title: \"Notifications désactivées\"", Host.Show());
+        Host.Quit();
 
-        Assert.Equal("fr", LocalizationManager.CurrentLanguageCode);
-        Assert.StartsWith("screen options", Host.Show());
+        Play.Boot(m_save);
+        Assert.Contains("characterName: \"Singe\"", Host.Show());
+        Click("options");
+        Click("languageButton");
+        Click("en");
+        Click("backButton");
+        Click("backButton", 2f);
+        Play.FlingTo(Play.NodeAbove().Position);
+        Play.FallOff();
+        Click("continueButton", 4f);
+        Assert.Contains("characterName: \"Monkey\"", Host.Show());
     }
 
     static List<Character> Characters()
@@ -213,7 +226,7 @@ public class OptionsStoreOffersTests : IDisposable
 
         string log = Play.Logged(() => Click("buyButton0"));
 
-        Assert.Contains("\"UI/BUY_FAIL_TITLE\": \"UI/BUY_FAIL_MSG\"", log);
+        Assert.Contains("\"Purchase failed\": \"The purchase could not be made. Please try again later.\"", log);
         Assert.Equal(88888888, Game.Inventory.TotalCoins);
         Assert.False(Game.StoreManager.IsWaitingForStore);
         Assert.Contains("screen purchases", Host.Show());
@@ -250,7 +263,7 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.DoesNotContain("screen dialog", Host.Show());
 
         Click("backButton");
-        Assert.Contains("title: \"UI/DEFERRED_COMPLETE_TITLE\"", Host.Show());
+        Assert.Contains("title: \"Purchase complete\"", Host.Show());
         Click("button0");
 
         Assert.Equal(88888888 + 1500, Game.Inventory.TotalCoins);
@@ -359,7 +372,7 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("purchaseCoinsOriginal: \"500\"", Host.Show());
         int coins = Game.Inventory.TotalCoins;
 
-        Assert.Contains("UI/BUY_FAIL_MSG", Play.Logged(() => Click("button")));
+        Assert.Contains("The purchase could not be made.", Play.Logged(() => Click("button")));
         Assert.Equal(coins, Game.Inventory.TotalCoins);
 
         AndroidInAppPurchaseManager.instance.TestPurchasesSucceed = true;

@@ -88,8 +88,8 @@ public class PachinkoTests : IDisposable
         Assert.True(Game.Inventory.IsCharacterUnlocked("baboon"));
         Assert.Equal(1, Game.Save.GetIntValue("baboon"));
         string screen = Host.Show();
-        Assert.Contains("resultText: \"GAME/YOU_WON\"", screen);
-        Assert.Contains("resultCharacterText: \"CHAR/BABOON\"", screen);
+        Assert.Contains("resultText: \"You won!\"", screen);
+        Assert.Contains("resultCharacterText: \"Baboon\"", screen);
         Assert.Contains("button equipButton", screen);
         Assert.Equal("baboon", Game.UI.PrizeRender.Character.Template.Id);
         Assert.Equal(GrabNode.Templates.PRIZE_WON, Game.UI.PrizeRender.Character.Node.Template.Id);
@@ -122,7 +122,7 @@ public class PachinkoTests : IDisposable
         Launch(1f);
 
         string screen = Host.Show();
-        Assert.Contains("resultText: \"GAME/BAD_LUCK\"", screen);
+        Assert.Contains("resultText: \"Bad luck!\"", screen);
         Assert.DoesNotContain("equipButton", screen);
         Assert.Null(Game.Offers.RecentPrizeUnlock);
         Assert.Single(Game.Inventory.UnlockedCharacters);
@@ -151,7 +151,7 @@ public class PachinkoTests : IDisposable
         Host.Advance(3f);
         Launch(0f);
 
-        Assert.Contains("resultText: \"GAME/BAD_LUCK\"", Host.Show());
+        Assert.Contains("resultText: \"Bad luck!\"", Host.Show());
     }
 
     [Fact]
@@ -169,7 +169,7 @@ public class PachinkoTests : IDisposable
         Assert.Equal("baboon", Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
         Assert.True(Game.Session.NormalMode);
         Assert.Equal("baboon", Game.Player.Template.Id);
-        Assert.Contains("characterName: \"CHAR/BABOON\"", Host.Show());
+        Assert.Contains("characterName: \"Baboon\"", Host.Show());
     }
 
     [Fact]
@@ -198,14 +198,14 @@ public class PachinkoTests : IDisposable
         }
         ToPachinko();
         string screen = Host.Show();
-        Assert.Contains("playButtonText: \"GAME/HURRY_PRIZES\"", screen);
+        Assert.Contains("playButtonText: \"Hurry\"", screen);
         Assert.Contains("pachinkoCost: \"500\"", screen);
 
         Host.Click("playButton");
         Host.Advance(3f);
 
         Assert.Equal(88888888 - 500, Game.Inventory.TotalCoins);
-        Assert.Contains("playButtonText: \"GAME/PLAY\"", Host.Show());
+        Assert.Contains("playButtonText: \"Play\"", Host.Show());
         Assert.Equal(new List<string> { "kangaroo", "wombat", "possum", "quokka", "" }, RackCharacters());
     }
 
@@ -244,7 +244,7 @@ public class PachinkoTests : IDisposable
         Play.Boot(m_save);
 
         string screen = Host.Show();
-        Assert.Contains("newPrizes: \"GAME/NEW_PRIZE_IN\"", screen);
+        Assert.Contains("newPrizes: \"New prizes in\"", screen);
         Assert.Contains("newPrizesTimer: \"5:59:", screen);
     }
 
@@ -258,7 +258,7 @@ public class PachinkoTests : IDisposable
         Play.FallOff(6f);
 
         string screen = Host.Show();
-        Assert.Contains("textOfferText: \"luckySlingTime\"", screen);
+        Assert.Contains("textOfferText: \"Next lucky sling in\"", screen);
         Assert.Contains("timerText: \"4:", screen);
     }
 }

@@ -54,7 +54,7 @@ internal static class Menus
         Screens.Wire(Screens.Button(credits, "facebookButton"), credits.FacebookPage);
         Screens.Wire(Screens.Button(credits, "backButton"), credits.OnClickedBack);
 
-        foreach (string language in new[] { "en", "fr", "de", "es" })
+        foreach (string language in new[] { "en", "fr" })
         {
             UnityEventTools.AddStringPersistentListener(Screens.Button(languages, language).onClick, languages.SetLanguage, language);
         }

@@ -15,6 +15,8 @@ public static class Scene
     public static void Load()
     {
         Physics();
+        // The language source is the file that ships beside the program, as the news feed is.
+        I2.Loc.LocalizationManager.LoadSource("Start/languages.csv");
         Game game = GamePrefab();
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
