@@ -18,6 +18,8 @@ public static class Scene
     public static void Load(bool endless = false)
     {
         Physics();
+        // The language source is the file that ships beside the program, as the news feed is.
+        I2.Loc.LocalizationManager.LoadSource("Start/languages.csv");
         Game game = GamePrefab(endless);
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
