@@ -127,7 +127,7 @@ internal static class Pachinko
 
     static GameObject Label(GameObject go, string term)
     {
-        go.Add<Text>("m_Text", term);
+        go.Add<Text>("m_Text", StringTable.GetString(term));
         return go;
     }
 
