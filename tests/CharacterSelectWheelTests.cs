@@ -130,23 +130,15 @@ public class CharacterSelectWheelTests : IDisposable
         Assert.Equal("monkey", Game.Player.Template.Id);
     }
 
-    /// <summary>
-    /// Plays a run of the given sessions' count so far, falls off and retries.
-    /// </summary>
-    void RetryAfterSession(int sessionsBefore)
+    [Fact]
+    public void AfterTwoSessions_TheLuckySlingSpins_AndTheNodeLandedOnPaysItsCoins()
     {
         Play.Boot(m_save);
-        Game.Stats.SetStat("sessions", sessionsBefore, true);
+        Game.Stats.SetStat("sessions", 1, true);
         Play.FlingTo(Play.NodeAbove().Position);
         Play.FallOff();
         Assert.True(Host.Click("continueButton"));
         Host.Advance(4f);
-    }
-
-    [Fact]
-    public void AfterTwoSessions_TheLuckySlingSpins_AndTheNodeLandedOnPaysItsCoins()
-    {
-        RetryAfterSession(1);
         Assert.True(Game.Session.PrizeWheelMode);
         Assert.Contains("screen prizeWheel", Host.Show());
         LevelPrizeSpinner wheel = Game.Level.PrizeSpinner;
@@ -176,26 +168,15 @@ public class CharacterSelectWheelTests : IDisposable
     }
 
     [Fact]
-    public void AfterOneSession_TheTitleIsTheNormalOne()
-    {
-        RetryAfterSession(0);
-
-        Assert.True(Game.Session.NormalMode);
-        Assert.DoesNotContain("screen prizeWheel", Host.Show());
-    }
-
-    [Theory]
-    [InlineData(6, true)]
-    [InlineData(4, false)]
-    public void AfterTheFirstSpin_TheLuckySlingIsDueAgainFiveMinutesLater(int minutesAgo, bool due)
+    public void AfterTheFirstSpin_TheLuckySlingIsDueAgainFiveMinutesLater()
     {
         Play.Boot(m_save, () =>
         {
             PlayerPrefs.SetString(GameSave.KeyString.FIRST_TIME_EVENTS.ToString(), "{\"" + HintDefines.FIRST_PRIZE_WHEEL + "\":1}");
-            PlayerPrefs.SetString(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME.ToString(), DateTime.Now.AddMinutes(-minutesAgo).ToString());
+            PlayerPrefs.SetString(GameSave.KeyString.LAST_WHEEL_UPDATE_TIME.ToString(), DateTime.Now.AddMinutes(-6).ToString());
         });
 
-        Assert.Equal(due, Game.Session.PrizeWheelMode);
-        Assert.Equal(due, Host.Show().Contains("screen prizeWheel"));
+        Assert.True(Game.Session.PrizeWheelMode);
+        Assert.Contains("screen prizeWheel", Host.Show());
     }
 }

@@ -18,12 +18,13 @@ public class DialogsServicesTests : IDisposable
     }
 
     /// <summary>
-    /// A player back after the first prize wheel (played just now) and the pachinko hint.
+    /// A player back after the first prize wheel (played four minutes ago, so the next is not yet
+    /// due) and the pachinko hint.
     /// </summary>
     static void Returning(string stats)
     {
         PlayerPrefs.SetString("FIRST_TIME_EVENTS", "{\"mainTutorial\":1,\"firstPrizeWheel\":1,\"seenPachinko\":1}");
-        PlayerPrefs.SetString("LAST_WHEEL_UPDATE_TIME", DateTime.Now.ToString());
+        PlayerPrefs.SetString("LAST_WHEEL_UPDATE_TIME", DateTime.Now.AddMinutes(-4).ToString());
         PlayerPrefs.SetString("STATS", stats);
     }
 
@@ -213,6 +214,8 @@ public class DialogsServicesTests : IDisposable
             PlayerPrefs.SetString("STATS", "{\"sessions\":1}");
         });
         GooglePlayManager.instance.AddTestScore(Scoreboard.GetLeaderboardIdScore(), "rival", "Rival", 40);
+        // The player's own row on the board is not a rival.
+        GooglePlayManager.instance.AddTestScore(Scoreboard.GetLeaderboardIdScore(), "local_player", "Player", 32);
         Host.Advance(3f);
         Assert.True(Game.GameServices.IsLoggedIn());
 
@@ -220,6 +223,7 @@ public class DialogsServicesTests : IDisposable
         string screen = Host.Show();
         Assert.Contains("myScore: \"Player  Player", screen);
         Assert.Contains("friendScore: \"Rival  Rival", screen);
+        Assert.DoesNotContain("friendScore: \"Player", screen);
         Assert.Contains("scoreBest: \"32\"", screen);
         Assert.Null(Game.Scoreboard.TopFriendBeatenId);
 

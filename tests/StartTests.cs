@@ -30,7 +30,7 @@ public class StartTests : IDisposable
     }
 
     [Fact]
-    public void FlingFromTheStartNode_OntoANode_StartsTheRun()
+    public void FlingFromTheStartNode_OntoANode_StartsTheRun_AndACoinOnTheWayAddsToTheSessionCoins()
     {
         Play.Boot(m_save);
 
@@ -39,6 +39,9 @@ public class StartTests : IDisposable
         Assert.Equal(GrabNode.Templates.REGULAR, Game.Player.Node.Template.Id);
         Assert.True(Game.Session.Playing);
         Assert.Contains("screen inGame", Host.Show());
+        // A coin on the way adds to the session's coins, not yet to the bank.
+        Assert.Equal(1, Game.Inventory.SessionCoins);
+        Assert.Equal(88888888, Game.Inventory.TotalCoins);
     }
 
     [Fact]
@@ -51,17 +54,6 @@ public class StartTests : IDisposable
 
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
         Assert.False(Game.Session.Playing);
-    }
-
-    [Fact]
-    public void ACoinOnTheWay_AddsToTheSessionCoins()
-    {
-        Play.Boot(m_save);
-
-        Play.FlingTo(Play.NodeAbove().Position);
-
-        Assert.Equal(1, Game.Inventory.SessionCoins);
-        Assert.Equal(88888888, Game.Inventory.TotalCoins);
     }
 
     [Fact]
