@@ -137,8 +137,8 @@ namespace UnityEngine
                         string message = stay ? "OnCollisionStay2D" : "OnCollisionEnter2D";
                         Vector2 va = ra != null ? ra.velocity : Vector2.zero;
                         Vector2 vb = rb != null ? rb.velocity : Vector2.zero;
-                        Collision2D toA = new Collision2D(b, va - vb, new[] { new ContactPoint2D(point, normal, b, a) });
-                        Collision2D toB = new Collision2D(a, vb - va, new[] { new ContactPoint2D(point, -normal, a, b) });
+                        Collision2D toA = new Collision2D(b, va - vb, new[] { new ContactPoint2D(point, normal, b) });
+                        Collision2D toB = new Collision2D(a, vb - va, new[] { new ContactPoint2D(point, -normal, a) });
                         messages.Add(() => Send(a, message, toA));
                         messages.Add(() => Send(b, message, toB));
                     }

@@ -162,18 +162,16 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider, Collider2D otherCollider)
+        internal ContactPoint2D(Vector2 point, Vector2 normal, Collider2D collider)
         {
             this.point = point;
             this.normal = normal;
             this.collider = collider;
-            this.otherCollider = otherCollider;
         }
 
         public Vector2 point { get; }
         public Vector2 normal { get; }
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
     }
 
     // Sent to one side: collider, rigidbody and gameObject are the other side's.

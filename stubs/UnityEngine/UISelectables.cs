@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
     {
         [SerializeField] bool m_Interactable = true;
 
@@ -37,16 +37,12 @@ namespace UnityEngine.UI
         {
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-        }
-
         public virtual void OnPointerExit(PointerEventData eventData)
         {
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, ISubmitHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -63,11 +59,6 @@ namespace UnityEngine.UI
             {
                 m_OnClick.Invoke();
             }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Press();
         }
 
         public virtual void OnSubmit(BaseEventData eventData)
