@@ -7,13 +7,11 @@ public class CameraShake
 {
     public enum ShakeFade
     {
-        NONE,
         LINEAR
     }
 
     public enum ShakeMovement
     {
-        SMOOTH,
         STEPPED
     }
 
@@ -22,9 +20,6 @@ public class CameraShake
     float m_duration;
     float m_timer;
     float m_stepTimer;
-    ShakeFade m_fade;
-    ShakeMovement m_move;
-    Vector2 m_from;
     Vector2 m_to;
     Vector2 m_offset;
 
@@ -38,16 +33,13 @@ public class CameraShake
         m_magnitude = magnitude;
         m_stepTime = stepTime;
         m_duration = duration;
-        m_fade = fade;
-        m_move = move;
         m_timer = 0.0f;
         m_stepTimer = 0.0f;
-        m_from = m_offset;
         m_to = RandomOffset();
     }
 
     /// <summary>
-    /// STEPPED jumps to each new offset; SMOOTH slides there over the step.
+    /// Jumps to each new offset, LINEAR fading its size over the duration.
     /// </summary>
     public void UpdateShake()
     {
@@ -62,11 +54,10 @@ public class CameraShake
         if (m_stepTimer >= m_stepTime)
         {
             m_stepTimer = 0.0f;
-            m_from = m_to;
             m_to = RandomOffset();
         }
 
-        m_offset = m_move == ShakeMovement.STEPPED ? m_to : Vector2.Lerp(m_from, m_to, m_stepTimer / m_stepTime);
+        m_offset = m_to;
     }
 
     public void Clear()
@@ -77,11 +68,7 @@ public class CameraShake
 
     Vector2 RandomOffset()
     {
-        float size = m_magnitude;
-        if (m_fade == ShakeFade.LINEAR)
-        {
-            size *= (1.0f - m_timer / m_duration).ClampToFloor(0.0f);
-        }
+        float size = m_magnitude * (1.0f - m_timer / m_duration).ClampToFloor(0.0f);
         return Random.Range(0.0f, 360.0f).DegreesToVector() * size;
     }
 }
