@@ -68,9 +68,10 @@ public class OptionsStoreOffersTests : IDisposable
     }
 
     [Fact]
-    public void TheNewsPrivacyAndFeedbackButtons_OpenTheirPages()
+    public void TheNewsPrivacyAndFeedbackButtons_OpenTheirPages_AndTheNewsIsNewUntilOptionsShowIt()
     {
         Play.Boot(m_save);
+        Assert.Equal(0, Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
         Click("options");
 
         string log = Play.Logged(() =>
@@ -84,6 +85,9 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("open http://studio.example/legal/privacy.html", log);
         Assert.Contains("Application.OpenURL https://docs.google.com/forms/", log);
         Assert.True(Game.Save.FirstTimeEvents.IsTutorialEventRegistered("gaveFeedback"));
+        Host.Quit();
+        Play.Boot(m_save);
+        Assert.Equal(1, Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
     }
 
     [Fact]
