@@ -127,7 +127,7 @@ internal static class Pachinko
 
     static GameObject Label(GameObject go, string term)
     {
-        go.Add<Text>("m_Text", StringTable.GetString(term));
+        go.Add<Text>().SetLocalisionTerm(term);
         return go;
     }
 
