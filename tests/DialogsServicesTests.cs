@@ -47,14 +47,6 @@ public class DialogsServicesTests : IDisposable
         return rank > 0 ? (int)board.GetScoreList(GPCollectionType.GLOBAL, GPBoardTimeSpan.ALL_TIME)[rank].score : 0;
     }
 
-    static void ClimbPast(int distance)
-    {
-        for (int i = 0; i < 30 && Game.Session.Score.Distance <= distance; i++)
-        {
-            Play.FlingTo(Play.NodeAbove().Position);
-        }
-    }
-
     [Fact]
     public void NotificationsRequest_IsAnsweredInTheDialog_ThenEscapeOnTheTitleQuits()
     {
@@ -219,7 +211,7 @@ public class DialogsServicesTests : IDisposable
         Host.Advance(3f);
         Assert.True(Game.GameServices.IsLoggedIn());
 
-        ClimbPast(30);
+        Play.ClimbPast(30);
         string screen = Host.Show();
         Assert.Contains("myScore: \"Player  Player", screen);
         Assert.Contains("friendScore: \"Rival  Rival", screen);
@@ -227,7 +219,7 @@ public class DialogsServicesTests : IDisposable
         Assert.Contains("scoreBest: \"32\"", screen);
         Assert.Null(Game.Scoreboard.TopFriendBeatenId);
 
-        ClimbPast(40);
+        Play.ClimbPast(40);
 
         Assert.Equal("rival", Game.Scoreboard.TopFriendBeatenId);
     }
@@ -243,7 +235,7 @@ public class DialogsServicesTests : IDisposable
         GooglePlayManager.instance.AddTestScore(Scoreboard.GetLeaderboardIdScore(), "rival", "Rival", 35);
         Host.Advance(3f);
 
-        ClimbPast(36);
+        Play.ClimbPast(36);
 
         Assert.Null(Game.Scoreboard.TopFriendBeatenId);
     }

@@ -129,6 +129,17 @@ internal static class Play
     }
 
     /// <summary>
+    /// Climbs node by node until the run's distance passes the given one.
+    /// </summary>
+    internal static void ClimbPast(int distance)
+    {
+        for (int i = 0; i < 30 && Game.Session.Score.Distance <= distance; i++)
+        {
+            FlingTo(NodeAbove().Position);
+        }
+    }
+
+    /// <summary>
     /// As a player past the first sessions and the first prize wheel, who is offered end-of-run
     /// offers: climbs past a distance of 40, then falls and waits for the results and the offer.
     /// </summary>
@@ -137,10 +148,7 @@ internal static class Play
         FlingTo(NodeAbove().Position);
         Game.Stats.SetStat("sessions", 3, true);
         Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.FIRST_PRIZE_WHEEL);
-        while (Game.Session.Score.Distance <= 40)
-        {
-            FlingTo(NodeAbove().Position);
-        }
+        ClimbPast(40);
         FallOff(6f);
     }
 

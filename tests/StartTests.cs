@@ -181,10 +181,7 @@ public class StartTests : IDisposable
         Host.Advance(4f);
         Play.FlingTo(Play.NodeAbove().Position);
         Assert.Contains("scoreBest: \"" + best + "\"", Host.Show());
-        while (Game.Session.Score.Distance <= best)
-        {
-            Play.FlingTo(Play.NodeAbove().Position);
-        }
+        Play.ClimbPast(best);
         Assert.Contains((UIScoreboardRecord[])UnityEngine.Object.FindObjectsOfType(typeof(UIScoreboardRecord)), r => r.name == "myScore" && r.Beaten);
         // Past the first level's length, the run goes on with no closing node.
         while (Game.Session.Score.Distance <= 60)
