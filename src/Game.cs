@@ -492,7 +492,7 @@ public class Game : MonoBehaviour
 
     public void OnFirstPlay()
     {
-        Save.SetIntValue(GameSave.KeyInt.COINS, 88888888);
+        Save.SetIntValue(GameSave.KeyInt.COINS, STARTING_COINS);
 
         NativeUtils.SetRateUsReminder();
 

@@ -231,7 +231,7 @@ public class OptionsStoreOffersTests : IDisposable
         string log = Play.Logged(() => Click("buyButton0"));
 
         Assert.Contains("\"Purchase failed\": \"The purchase could not be made. Please try again later.\"", log);
-        Assert.Equal(88888888, Game.Inventory.TotalCoins);
+        Assert.Equal(200, Game.Inventory.TotalCoins);
         Assert.False(Game.StoreManager.IsWaitingForStore);
         Assert.Contains("screen purchases", Host.Show());
         Click("closeButton");
@@ -247,8 +247,8 @@ public class OptionsStoreOffersTests : IDisposable
 
         Click("buyButton0");
 
-        Assert.Equal(88888888 + 500, Game.Inventory.TotalCoins);
-        Assert.Equal(88888888 + 500, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
+        Assert.Equal(200 + 500, Game.Inventory.TotalCoins);
+        Assert.Equal(200 + 500, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
         Assert.DoesNotContain("screen purchases", Host.Show());
         Assert.Empty(Host.Errors);
     }
@@ -263,14 +263,14 @@ public class OptionsStoreOffersTests : IDisposable
         // The store answers a purchase that no offer on screen asked for.
         Game.StoreManager.BuyItem("coins_1");
         Host.Advance(1f);
-        Assert.Equal(88888888, Game.Inventory.TotalCoins);
+        Assert.Equal(200, Game.Inventory.TotalCoins);
         Assert.DoesNotContain("screen dialog", Host.Show());
 
         Click("backButton");
         Assert.Contains("title: \"Purchase complete\"", Host.Show());
         Click("button0");
 
-        Assert.Equal(88888888 + 1500, Game.Inventory.TotalCoins);
+        Assert.Equal(200 + 1500, Game.Inventory.TotalCoins);
         Assert.DoesNotContain("screen dialog", Host.Show());
     }
 
@@ -289,7 +289,7 @@ public class OptionsStoreOffersTests : IDisposable
         Host.Advance(1f);
         Click("button0");
 
-        Assert.Equal(88888888 + 5000, Game.Inventory.TotalCoins);
+        Assert.Equal(200 + 5000, Game.Inventory.TotalCoins);
     }
 
     // ---- End-of-run offers ----

@@ -79,7 +79,7 @@ public class PachinkoTests : IDisposable
 
         Assert.True(Host.Click("playButton"));
         Host.Advance(3f);
-        Assert.Equal(88888888 - 30, Game.Inventory.TotalCoins);
+        Assert.Equal(200 - 30, Game.Inventory.TotalCoins);
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
 
         float lowestTimeScale = Launch(0f);
@@ -184,14 +184,15 @@ public class PachinkoTests : IDisposable
         string screen = Host.Show();
         Assert.Contains("screen title", screen);
         Assert.DoesNotContain("screen pachinko", screen);
-        Assert.Equal(88888888, Game.Inventory.TotalCoins);
+        Assert.Equal(200, Game.Inventory.TotalCoins);
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
     }
 
     [Fact]
     public void WithEveryPrizeWon_PlayBecomesHurry_WhichBuysANewSet()
     {
-        Boot();
+        // A player who has saved more than the starting coins, enough for a new set.
+        Boot(() => PlayerPrefs.SetInt(GameSave.KeyInt.COINS.ToString(), 600));
         for (int i = 0; i < 5; i++)
         {
             Game.Offers.WinPrize(Game.Offers.GetPrize(i));
@@ -204,7 +205,7 @@ public class PachinkoTests : IDisposable
         Host.Click("playButton");
         Host.Advance(3f);
 
-        Assert.Equal(88888888 - 500, Game.Inventory.TotalCoins);
+        Assert.Equal(600 - 500, Game.Inventory.TotalCoins);
         Assert.Contains("playButtonText: \"Play\"", Host.Show());
         Assert.Equal(new List<string> { "kangaroo", "wombat", "possum", "quokka", "" }, RackCharacters());
     }

@@ -23,7 +23,7 @@ public class StartTests : IDisposable
 
         string screen = Host.Show();
         Assert.Contains("screen title", screen);
-        Assert.Contains("\"88888888\"", screen);
+        Assert.Contains("\"200\"", screen);
         Assert.Equal(CharacterDefines.STARTING_CHARACTER, Game.Player.Template.Id);
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
         Assert.Empty(Host.Errors);
@@ -41,7 +41,7 @@ public class StartTests : IDisposable
         Assert.Contains("screen inGame", Host.Show());
         // A coin on the way adds to the session's coins, not yet to the bank.
         Assert.Equal(1, Game.Inventory.SessionCoins);
-        Assert.Equal(88888888, Game.Inventory.TotalCoins);
+        Assert.Equal(200, Game.Inventory.TotalCoins);
     }
 
     [Fact]
@@ -121,8 +121,8 @@ public class StartTests : IDisposable
         Assert.True(Host.Click("continueButton"));
         Host.Advance(4f);
 
-        Assert.Equal(88888889, Game.Inventory.TotalCoins);
-        Assert.Equal(88888889, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
+        Assert.Equal(201, Game.Inventory.TotalCoins);
+        Assert.Equal(201, Game.Save.GetIntValue(GameSave.KeyInt.COINS));
         Assert.False(Game.Session.Playing);
         Assert.Equal(GrabNode.Templates.START, Game.Player.Node.Template.Id);
         Assert.DoesNotContain("screen results", Host.Show());
@@ -138,7 +138,7 @@ public class StartTests : IDisposable
         Assert.True(Host.Click("button"));
         Host.Advance(5f);
 
-        Assert.Equal(88888888 - 50, Game.Inventory.TotalCoins);
+        Assert.Equal(200 - 50, Game.Inventory.TotalCoins);
         Assert.True(Game.Session.HasRevived);
         Assert.True(Game.Player.IsAttached);
         Assert.True(Game.Player.Position.y > 30f);
