@@ -96,7 +96,18 @@ public class AdProviderUnity : AdProviderBase
 
     protected override void PlatformShowInterstitial()
     {
-        Advertisement.Show();
+        Advertisement.Show(null, new ShowOptions { resultCallback = OnShowResult });
+    }
+
+    /// <summary>
+    /// Only a video watched to the end grants the reward.
+    /// </summary>
+    void OnShowResult(ShowResult result)
+    {
+        if (result == ShowResult.Finished)
+        {
+            m_manager.TriggerRewardedAdComplete();
+        }
     }
 
     public override void DisableAds()

@@ -49,10 +49,22 @@ namespace UnityEngine.Advertisements
             return s_initialized;
         }
 
-        public static void Show()
+        public static void Show(string zoneId, ShowOptions options)
         {
-            Debug.Log("Advertisement.Show");
+            Debug.Log("Advertisement.Show " + zoneId);
         }
+    }
+
+    public enum ShowResult
+    {
+        Failed,
+        Skipped,
+        Finished
+    }
+
+    public class ShowOptions
+    {
+        public System.Action<ShowResult> resultCallback { get; set; }
     }
 }
 
