@@ -117,6 +117,7 @@ public class StoreManagerGooglePlay : StoreManager
 		}
 		else
 		{
+			ProductBuyComplete(IAPState.Failed, responce.purchase.SKU);
 			NativeUtils.ShowMessage(StringTable.GetString("UI/BUY_FAIL_TITLE"), StringTable.GetString("UI/BUY_FAIL_MSG"));
 		}
 	}
@@ -143,7 +144,7 @@ public class StoreManagerGooglePlay : StoreManager
 				}
 				else
 				{
-					ProductBuyComplete(IAPState.Failed, responce.purchase.packageName);
+					ProductBuyComplete(IAPState.Failed, id);
 					if(responce.response != RESPONSE_USER_CANCELLED)
 					{
 						NativeUtils.ShowMessage(StringTable.GetString("UI/BUY_FAIL_TITLE"), StringTable.GetString("UI/BUY_FAIL_MSG"));
@@ -168,7 +169,7 @@ public class StoreManagerGooglePlay : StoreManager
 				}
 				else
 				{
-					ProductBuyComplete(IAPState.Failed, responce.purchase.packageName);
+					ProductBuyComplete(IAPState.Failed, id);
 					if(responce.response != RESPONSE_USER_CANCELLED)
 					{
 						NativeUtils.ShowMessage(StringTable.GetString("UI/BUY_FAIL_TITLE"), StringTable.GetString("UI/BUY_FAIL_MSG"));
@@ -178,6 +179,7 @@ public class StoreManagerGooglePlay : StoreManager
 		}
 		else
 		{
+			ProductBuyComplete(IAPState.Failed, id);
 			NativeUtils.ShowMessage(StringTable.GetString("UI/BUY_FAIL_TITLE"), StringTable.GetString("UI/BUY_FAIL_MSG"));
 		}
 	}

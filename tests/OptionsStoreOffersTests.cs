@@ -228,9 +228,14 @@ public class OptionsStoreOffersTests : IDisposable
         Assert.Contains("screen purchases\n  text coins: \"500\"\n  text price: \"$0.99\"", screen);
         Assert.Contains("text coins: \"5,000\"", screen);
 
+        List<string> failed = new List<string>();
+        Game.StoreManager.OnProductPurchased += (result, productId) => { if (!result) failed.Add(productId); };
+
         string log = Play.Logged(() => Click("buyButton0"));
 
         Assert.Contains("\"Purchase failed\": \"The purchase could not be made. Please try again later.\"", log);
+        // Listeners are told which product failed.
+        Assert.Equal(new List<string> { "coins_0" }, failed);
         Assert.Equal(200, Game.Inventory.TotalCoins);
         Assert.False(Game.StoreManager.IsWaitingForStore);
         Assert.Contains("screen purchases", Host.Show());
