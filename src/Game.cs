@@ -482,7 +482,7 @@ public class Game : MonoBehaviour
     {
         string uri = string.Format(
             "https://docs.google.com/forms/d/YOUR_FORM_ID/viewform?entry.YOUR_ENTRY_ID={0}",
-            Game.GameServices.PlayerDisplayName
+            System.Uri.EscapeDataString(Game.GameServices.PlayerDisplayName)
         );
 
         Application.OpenURL(uri);

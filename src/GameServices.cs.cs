@@ -543,15 +543,15 @@ public abstract class GameServices
 
     private void LoginStatusChanged()
     {
+        // Recent scores are cleared before the resubmission below, so on a login change the pending
+        // score's recent entry is kept for the refresh.
+        this.ClearRecentScores();
         // Resubmitting goes through SubmitScore and re-records the recent score. The stored
         // pending score is not cleared here.
         if ((this.IsLoggedIn() && (this.m_lastScoreSubmitId != null)))
         {
             this.SubmitScore(this.m_lastScoreSubmitScore, this.m_lastScoreSubmitId, true);
         }
-        // Recent scores are cleared after the resubmission above, so on a login change the pending
-        // score's recent entry is dropped before the refresh.
-        this.ClearRecentScores();
         if (this.GetCurrentLeaderboard() != null)
         {
             this.GetCurrentLeaderboard().DoRefresh();
