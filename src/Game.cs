@@ -482,7 +482,7 @@ public class Game : MonoBehaviour
     {
         string uri = string.Format(
             "https://docs.google.com/forms/d/YOUR_FORM_ID/viewform?entry.YOUR_ENTRY_ID={0}",
-            Game.GameServices.PlayerDisplayName
+            System.Uri.EscapeDataString(Game.GameServices.PlayerDisplayName)
         );
 
         Application.OpenURL(uri);
@@ -492,7 +492,7 @@ public class Game : MonoBehaviour
 
     public void OnFirstPlay()
     {
-        Save.SetIntValue(GameSave.KeyInt.COINS, 88888888);
+        Save.SetIntValue(GameSave.KeyInt.COINS, STARTING_COINS);
 
         NativeUtils.SetRateUsReminder();
 
