@@ -484,9 +484,9 @@ public class OfferManager : MonoBehaviour
         m_dailyWinnableCharacters = m_dailyWinnableCharactersNext;
         m_dailyWinnableCharactersNext = new string[NUM_CHARACTERS];
 
-        // Only while the configured order still holds a full batch of NUM_CHARACTERS after the
-        // current one is the next set taken from it; e.g. 12 entries and prizeIndex 1 gives 2*5 =
-        // 10 > 12 is false, so the else branch fills the next set from locked characters.
+        // While the configured order still holds entries after the current batch, the next set is
+        // taken from it; e.g. 12 entries and prizeIndex 1 gives 2*5 = 10 <= 12, so entries 10 and
+        // 11 are taken and the set's empty slots are refilled below once it is the current one.
         if ((prizeIndex + 1) * NUM_CHARACTERS <= m_characterInitialPachinkoOrder.Count)
         {
             int startIndex = (prizeIndex + 1) * m_dailyWinnableCharacters.Length;

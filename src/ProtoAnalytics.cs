@@ -83,9 +83,9 @@ public static class ProtoAnalytics
         m_pachinkoParams[PARAM_COINS]       = coinsWon;
         m_pachinkoParams[PARAM_TIME]        = time;
         m_pachinkoParams[PARAM_WON]         = won;
-        // The prize count is sent as a NUMBERS label, not as a number, indexed by what ClampRange
-        // returns.
-        m_pachinkoParams[PARAM_NUM_PRIZES]  = NUMBERS[NUMBERS.ClampRange(numPrizes)];
+        // The prize count is sent as a NUMBERS label, not as a number: one prize is NUM_1, and a
+        // count outside the labels takes the nearest one.
+        m_pachinkoParams[PARAM_NUM_PRIZES]  = NUMBERS[NUMBERS.ClampRange(numPrizes - 1)];
 
         AnalyticsResult aRes                = Analytics.CustomEvent(EVENT_SESSION_PACHINKO, m_pachinkoParams);
     }
