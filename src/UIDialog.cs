@@ -53,6 +53,7 @@ public class UIDialog : MonoBehaviour
 	private Text m_txtButton2;
 	private Vector2 m_originalPosition;
 	private Action<ButtonPressed> m_action;
+	private bool m_dismissing;
 
 	/// <summary>
 	/// Dialogs that arrive while one is showing wait here in arrival order.
@@ -99,6 +100,13 @@ public class UIDialog : MonoBehaviour
 
 	private void OnClick(ButtonPressed button)
 	{
+		// A tap during the dismiss animation is ignored, so the callback and OnScaleOut run once.
+		if (m_dismissing)
+		{
+			return;
+		}
+		m_dismissing = true;
+
 		// The callback runs before the dismiss animation begins, so it can queue a new dialog that
 		// will follow this one.
 		if (m_action != null)
@@ -210,6 +218,7 @@ public class UIDialog : MonoBehaviour
 
 
 		m_action = info.action;
+		m_dismissing = false;
 
 		gameObject.SetActive(true);
 

@@ -98,6 +98,7 @@ public class UIScoreboard : MonoBehaviour
 		m_scoreboard.InitSession();
 		
 		m_indexBottom = 0;
+		m_indexLowestUnPassed = 0;
 		
 		GameServicesLeaderboard.GameServicesLeaderboardRow score = new GameServicesLeaderboard.GameServicesLeaderboardRow();
 

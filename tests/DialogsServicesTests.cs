@@ -89,6 +89,23 @@ public class DialogsServicesTests : IDisposable
     }
 
     [Fact]
+    public void ATapTwiceOnADialog_AnswersItOnce_AndTheNextStillShows()
+    {
+        Play.Boot(m_save);
+        List<string> pressed = new List<string>();
+        Game.UI.Dialog.ShowDialogOk("FIRST", "TELL", b => pressed.Add("first " + b));
+        Game.UI.Dialog.ShowDialogOk("SECOND", "TELL", b => pressed.Add("second " + b));
+        Host.Advance(1.5f);
+
+        Host.Click("button0");
+        Host.Click("button0");
+        Host.Advance(1.5f);
+
+        Assert.Contains("title: \"SECOND\"", Host.Show());
+        Assert.Equal(new[] { "first BUTTON_0" }, pressed);
+    }
+
+    [Fact]
     public void DecliningNotifications_IsNotAskedAgain()
     {
         Play.Boot(m_save, () => Returning("{\"luckySessions\":2}"));
@@ -198,12 +215,12 @@ public class DialogsServicesTests : IDisposable
     }
 
     [Fact]
-    public void SignedIn_TheScoreboardShowsTheBestAndARival_AndPassingTheRivalCounts()
+    public void SignedIn_TheScoreboardShowsTheBestAndARival_AndPassingTheRivalCountsInEachRun()
     {
         Play.Boot(m_save, () =>
         {
+            Returning("{\"sessions\":1}");
             PlayerPrefs.SetInt("BEST_SCORE", 32);
-            PlayerPrefs.SetString("STATS", "{\"sessions\":1}");
         });
         GooglePlayManager.instance.AddTestScore(Scoreboard.GetLeaderboardIdScore(), "rival", "Rival", 40);
         // The player's own row on the board is not a rival.
@@ -219,6 +236,14 @@ public class DialogsServicesTests : IDisposable
         Assert.Contains("scoreBest: \"32\"", screen);
         Assert.Null(Game.Scoreboard.TopFriendBeatenId);
 
+        Play.ClimbPast(40);
+
+        Assert.Equal("rival", Game.Scoreboard.TopFriendBeatenId);
+
+        // The level's run does not raise the best, so the next run passes the rival anew.
+        Play.FallOff(6f);
+        Host.Click("continueButton");
+        Host.Advance(4f);
         Play.ClimbPast(40);
 
         Assert.Equal("rival", Game.Scoreboard.TopFriendBeatenId);
