@@ -139,7 +139,7 @@ public class CharacterCarousel : MonoBehaviour
                 
         for (int i = 0; i < m_slots.Length; ++i)
         {
-            float nodeX = m_slots[i].m_node.Transform.position.x;
+            float nodeX = m_slots[i].m_node.Transform.localPosition.x;
             // If node past left edge, and we're scrolling left, push to back.
             if (scrollAmount < 0 && nodeX < m_scrollBoundLeft)
             {
@@ -265,7 +265,7 @@ public class CharacterCarousel : MonoBehaviour
         float dir = ExtensionsFloat.Sign(m_scrollSpeed);
         // Position within the current gap, 0 to SPACING; the curve maps this fraction to a push
         // toward the nearest node.
-        float remainder = ExtensionsFloat.Abs(m_scroll) % SPACING;
+        float remainder = ExtensionsFloat.Wrap(m_scroll, 0f, SPACING);
         
         // Use clickforce curve to scale clickforce.
         m_scrollSpeed += m_clickCurve.Evaluate(remainder / SPACING) * m_clickForce * Time.deltaTime;

@@ -22,12 +22,13 @@ public class TimerString
 	public TimerString () 
 	{
 		m_seconds = 0;
+		UpdateString();
 	}
 	
 	//---------------------------------------------------------------------
 	public void SetAccuracy(Accuracy acc) {
 		m_acc = acc;
-		SetTime(m_seconds);
+		UpdateString();
 	}
 	
 	//---------------------------------------------------------------------

@@ -40,9 +40,7 @@ public class UICredits : UIScreen
         if (m_characterRender.NotNull())
         {
             m_characterRender.Release();
-            // Destroy gets the component, not its GameObject, so only the CreditsRender component
-            // is removed.
-            Destroy(m_characterRender);
+            Destroy(m_characterRender.gameObject);
             m_characterRender = null;
         }
     }

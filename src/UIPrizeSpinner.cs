@@ -28,7 +28,7 @@ public class UIPrizeSpinner : MonoBehaviour
 	#endregion
 
     #region Button Handling
-    private void OnEnabled()
+    private void OnEnable()
     {
         m_text.transform.SetLocalScale(1);
     }
@@ -58,9 +58,9 @@ public class UIPrizeSpinner : MonoBehaviour
 
                 if(iTick != m_currentTick)
                 {
+                    m_currentTick = iTick;
                     UpdateText();
 
-                    m_currentTick = iTick;
                     Sound.Play(m_soundTick);
                 }
             }
@@ -90,7 +90,8 @@ public class UIPrizeSpinner : MonoBehaviour
 
     private void UpdateText()
     {
-        int num = GetCurrentValue();
+        // Counts up with the ticks from 0; once the spin has stopped (timer -1) the prize shows.
+        int num = m_spinTimer < 0 ? GetCurrentValue() : GetCurrentValue() * m_currentTick / m_ticks;
 
         m_text.text = "+" + num;
     }

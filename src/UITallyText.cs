@@ -106,9 +106,12 @@ public class UITallyText : MonoBehaviour
 
     public void SkipToCompletion()
     {
-        // During END_DELAY, m_tallyTimer was reset to 0. This can therefore also complete early
-        // while in the delay.
-        if(m_tallyTimer < m_tallyPeriod)
+        // A running tally shows its target first; completing early also cuts the END_DELAY short.
+        if(m_state == State.TALLYING)
+        {
+            FinalUpdate();
+        }
+        if(m_state == State.END_DELAY)
         {
             Complete();
         }
