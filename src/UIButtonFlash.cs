@@ -49,8 +49,8 @@ public class UIButtonFlash : MonoBehaviour
 
     public void StartGlow()
     {
-        // Only the looping tween is stored in m_tweenGlow; the short flash started below is not
-        // kept, so it cannot be cancelled here.
+        // The short flash or the looping pulse, whichever runs, is kept in m_tweenGlow and
+        // cancelled here.
         if (m_tweenGlow != null)
         {
             m_tweenGlow.cancel();
@@ -58,7 +58,7 @@ public class UIButtonFlash : MonoBehaviour
         
         // Eight fast ping-pong flashes of 0.033 s each, then LoopGlow starts an endless slow
         // pulse.
-        LeanTween.alpha(m_rectTrans, 0f, 0.033f).setLoopPingPong().setLoopCount(8).setFrom(alpha).setEase(LeanTweenType.easeInOutExpo).setOnComplete(LoopGlow);
+        m_tweenGlow = LeanTween.alpha(m_rectTrans, 0f, 0.033f).setLoopPingPong().setLoopCount(8).setFrom(alpha).setEase(LeanTweenType.easeInOutExpo).setOnComplete(LoopGlow);
         
         Sound.Play(m_soundNewPrizes);
     }

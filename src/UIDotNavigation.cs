@@ -30,6 +30,7 @@ public class UIDotNavigation : MonoBehaviour
         {
             m_dots[i].gameObject.SetActive(i < numDots);
             m_dots[i].color = m_colorUnselected;
+            m_dots[i].rectTransform.localScale = Vector3.one;
         }
     }
 

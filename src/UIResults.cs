@@ -185,6 +185,7 @@ public abstract class UIResults : UIScreen
 			if (Game.Offers.GetCurrentOfferAccepted() != null && Game.Offers.GetCurrentOfferAccepted().Id == "reviveForCoins")
 			{
 				m_continueButton.ButtonEnabled = false;
+				m_continueButtonShowAdReEnableOverride = -1.0f;
 			}
 		}
 	}

@@ -33,9 +33,9 @@ public class UIScroller : MonoBehaviour
 
     void Update()
     {
-        // Page buttons are locked while any character is detached, so the page can't change during
-        // that character's movement.
-        bool disableButtons = false;
+        // Page buttons stay locked with one available set, as Show leaves them, and while any
+        // character is detached, so the page can't change during that character's movement.
+        bool disableButtons = Game.Level.CharSelect.GetNumAvailable() <= 1;
         List<EntityBase>.Enumerator iter;
         if (Game.Entities.GetActiveEntities("character", out iter))
         {

@@ -358,14 +358,15 @@ public class UITitle : UIScreen
                 {
                     m_prizeGlow.LoopGlow();
                 }
-                // This is only refreshed on this branch, so it can stay true after the player can
-                // no longer afford pachinko.
+                // Refreshed on this branch and cleared once the glow hides, so eligibility that
+                // returns restarts the glow.
                 m_canAffordPachinkoPrev = Game.Offers.CanAffordPachinko();
             }
         }
         else
         {
             HideAttractGlow();
+            m_canAffordPachinkoPrev = false;
         }
 
         m_hadFreePachinkoPrev = Game.Offers.HasFreePachinko;
