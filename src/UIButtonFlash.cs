@@ -65,6 +65,11 @@ public class UIButtonFlash : MonoBehaviour
 
     public void LoopGlow()
     {
+        // The title calls this each time it settles; a pulse already running is cancelled first.
+        if (m_tweenGlow != null)
+        {
+            m_tweenGlow.cancel();
+        }
         m_tweenGlow = LeanTween.alpha(m_rectTrans, 0f, 0.75f).setLoopPingPong().setFrom(alpha).setEase(LeanTweenType.easeInOutSine);
     }
 }
