@@ -64,19 +64,19 @@ public class LevelChunk : MonoBehaviour
         foreach (Transform child in transform)
         {
             LevelPlaceholder placeholder = child.GetComponent<LevelPlaceholder>();
-            // Counted before the null check, which is only reached after placeholder.Init has run.
+            // Counted before the null check; a child without a placeholder is skipped.
             if(placeholder as LevelPlaceholderNode)
             {
                 ++m_nodeCount;
             }
 
-            placeholder.Init();
             if (placeholder.NotNull())
             {
+                placeholder.Init();
                 m_valueMin += placeholder.GetValueMin();
                 m_valueMax += placeholder.GetValueMax();
+                m_placeholders.Add(placeholder);
             }
-            m_placeholders.Add(placeholder);
         }
         // With the minimum ignored, the chunk still qualifies for a minPoints above its ValueMax.
         if (m_ignoreMinValue)
@@ -84,7 +84,7 @@ public class LevelChunk : MonoBehaviour
             m_valueMin = 0.0f;
         }
 
-        m_spawnOrder = new int[m_transform.childCount];
+        m_spawnOrder = new int[m_placeholders.Count];
         for (int i = 0; i < m_spawnOrder.Length; ++i)
         {
             m_spawnOrder[i] = i;
@@ -117,7 +117,7 @@ public class LevelChunk : MonoBehaviour
         // amount.
         float spawnRemainder = max - m_baseValue;
 
-        // The order is shuffled, but the loop below walks the placeholders in list order.
+        // The order is shuffled, and the loop below walks the placeholders in that order.
         Utils.ShuffleArray(ref m_spawnOrder);
 
         bool mirror = false;
@@ -134,7 +134,7 @@ public class LevelChunk : MonoBehaviour
 
         for (int i = 0; i < m_placeholders.Count; ++i)
         {
-            float itemSpawned = m_placeholders[i].Spawn(new Vector2(0, basePos), mirror, spawnRemainder, randomGenny);
+            float itemSpawned = m_placeholders[m_spawnOrder[i]].Spawn(new Vector2(0, basePos), mirror, spawnRemainder, randomGenny);
             spawnRemainder -= itemSpawned;
             amountSpawned += itemSpawned;
         }

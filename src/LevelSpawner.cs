@@ -101,7 +101,8 @@ public class LevelSpawner : MonoBehaviour
 
     /// <summary>
     /// A levelProgress of zero or more makes a finite level seeded by that progress, so the same
-    /// progress rebuilds the same course; a negative value makes an endless run.
+    /// progress draws the same distance (chunks spawn their placeholders in a shuffled order, so
+    /// the course may differ); a negative value makes an endless run.
     /// </summary>
     internal void InitSession(int levelProgress, bool delayLevelFill = false)
     {

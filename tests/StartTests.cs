@@ -98,6 +98,23 @@ public class StartTests : IDisposable
     }
 
     [Fact]
+    public void TheChunkAboveTheStart_SpendsItsBudgetInAShuffledOrder_SoEitherOfItsNodesMayBeTheFastOne()
+    {
+        // Level 0 lays the same chunk above the start each time, with points for one fast node.
+        float first = -1f;
+        bool varies = false;
+        for (int i = 0; i < 20 && !varies; i++)
+        {
+            Play.Boot(m_save);
+            Play.FlingTo(Play.NodeAbove().Position);
+            GrabNode fast = Array.Find((GrabNode[])UnityEngine.Object.FindObjectsOfType(typeof(GrabNode)), n => n.Template.Id == GrabNode.Templates.FAST);
+            varies = first >= 0f && Mathf.Abs(fast.Position.y - first) > 1f;
+            first = fast.Position.y;
+        }
+        Assert.True(varies);
+    }
+
+    [Fact]
     public void TouchingAHazard_KillsTheCharacter()
     {
         Play.Boot(m_save);
