@@ -194,12 +194,15 @@ public class GameCamera : MonoBehaviour
                 // Alpha goes from 0 at a gap of 15 to 1 at 30 and goes above 1 beyond that. For
                 // example, a gap of 22.5 gives 0.5.
                 float alpha = (speed - m_minBlurSpeed) / (m_maxBlurSpeed - m_minBlurSpeed);
-                blurImage.color = new Color(1f, 1f, 1f, alpha);
+                if (blurImage.NotNull())
+                {
+                    blurImage.color = new Color(1f, 1f, 1f, alpha);
 
-                float prevY = blurImage.uvRect.y;
-                blurImage.uvRect = new Rect(new Vector2(0f, prevY - (speed * 0.0016f)), blurImage.uvRect.size);
+                    float prevY = blurImage.uvRect.y;
+                    blurImage.uvRect = new Rect(new Vector2(0f, prevY - (speed * 0.0016f)), blurImage.uvRect.size);
+                }
             }
-            else if (blurImage.gameObject.activeSelf)
+            else if (blurImage.NotNull() && blurImage.gameObject.activeSelf)
             {
                 blurImage.gameObject.SetActive(false);                
             }
