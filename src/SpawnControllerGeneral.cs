@@ -44,6 +44,12 @@ public class SpawnControllerGeneral : SpawnControllerBase {
 			}
 			
 			// Regrows chances before picking. The selector indices must line up with m_waves.
+			if (m_selector == null) {
+				m_selector = new RegrowthSelector<int>(m_waves.Length);
+				for (int __i = 0; __i < m_waves.Length; ++__i) {
+					m_selector.AddSelection(__i, new RegrowthSelectionParams());
+				}
+			}
 			m_selector.Update();
 			
 			return m_waves[m_selector.Select()];
