@@ -901,7 +901,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 
             // Lerp clamps its t to 0..1, so this picks a ratio between 1 and 0.9 only when the
             // distance is below 1; for greater distances the ratio is 1.
-            float desRatio = Mathf.Lerp(distMax, c_maxRatio, c_minRatio);
+            float desRatio = Mathf.Lerp(c_minRatio, c_maxRatio, distMax);
 
             m_leftArmSprite.transform.position = pos;
             // desRatio is to create a tension when stretched -> same popping effect as main limb

@@ -69,8 +69,8 @@ public class CharacterEye : MonoBehaviour
                 // Clamp YRange to a max value.
                 pupilFlat.y = pupilFlat.y.ClampToCeiling(m_tpl.m_pupilClampYRangeMax);
 
-                // Generate modified pupil pos.
-                pupilFlat.x = pupilOffset.x * (pupilFlat.y/ pupilOffset.y);
+                // Generate modified pupil pos: x scales as y did, by the y scale alone when level with the eye.
+                pupilFlat.x = pupilOffset.x * (pupilOffset.y != 0f ? pupilFlat.y/ pupilOffset.y : m_tpl.m_pupilScaleYRange);
 
                 // Without a target the pupil rests at the template's default position.
                 pupilPos = pupilFlat;

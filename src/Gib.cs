@@ -88,7 +88,7 @@ public class Gib : EntityTemplated<GibTemplate>
             else
             {
                 this.m_ticker += Time.deltaTime;
-                if (this.m_ticker < 0.2f)
+                if (this.m_ticker - Time.deltaTime < 0.2f)
                 {
                     // Grows to m_targetScale over 0.2s. Example: ticker 0.1 with target 2 gives
                     // scale 1.
@@ -114,9 +114,9 @@ public class Gib : EntityTemplated<GibTemplate>
             float roll = Random.Range(0f, 1f);
             float distance = this.Template.m_spread.GetValue(roll);
             // The direction is not normalised, so its length and the inherited velocity also scale
-            // the offset when nothing is hit.
+            // the offset, and the ray checks that whole offset.
             Vector2 sendDirection = direction + (inheritedVelocity * this.Template.m_velocityInherit);
-            RaycastHit2D hit = Physics2D.Raycast(this.Position, sendDirection, distance, this.m_levelMask);
+            RaycastHit2D hit = Physics2D.Raycast(this.Position, sendDirection, sendDirection.magnitude * distance, this.m_levelMask);
             if (hit.collider != null)
             {
                 this.Transform.position = hit.point;
