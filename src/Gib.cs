@@ -90,8 +90,8 @@ public class Gib : EntityTemplated<GibTemplate>
                 this.m_ticker += Time.deltaTime;
                 if (this.m_ticker - Time.deltaTime < 0.2f)
                 {
-                    // Grows to m_targetScale over 0.2s. Example: ticker 0.1 with target 2 gives
-                    // scale 1.
+                    // Grows to m_targetScale over 0.2s; the frame that passes 0.2s still runs
+                    // here and sets the full scale. Example: ticker 0.1 with target 2 gives scale 1.
                     base.transform.SetLocalScale((this.m_targetScale * (this.m_ticker / 0.2f).ClampToCeiling(1f)));
                 }
                 else if (this.m_ticker > fadeStart)
