@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -10,7 +9,7 @@ public class GameServicesGPGS : GameServices
         // reported.
         GameServices.s_type = GameServices.GameServicesProvider.GOOGLE_PLAY;
     }
-    private const int SCORES_TO_LOAD = 0x19;
+    private const int SCORES_TO_LOAD = 25;
     private GameServicesGPGSLeaderboard m_currentLeaderBoard;
 
     protected override GameServicesLeaderboardInternal GetCurrentLeaderboard()
@@ -72,7 +71,7 @@ public class GameServicesGPGS : GameServices
         GooglePlayManager.ActionScoreSubmited += OnScoreSubmitted;
         GooglePlayConnection.ActionConnectionStateChanged += OnConnectionChanged;
         // Login starts 3 seconds after Init through a LeanTween delayed call, not immediately.
-        LeanTween.delayedCall(3f, new Action(DelayedLogin));
+        LeanTween.delayedCall(3f, DelayedLogin);
     }
 
     private void DelayedLogin()
@@ -148,7 +147,7 @@ public class GameServicesGPGS : GameServices
     /// <summary>
     /// Returns false only when offline or not logged in, in which case the board is marked OFFLINE
     /// or UNAUTHORISED. Within the 60-second interval, cached provider data is used if there is
-    /// any. Otherwise a player-centered load of 0x19 rows starts.
+    /// any. Otherwise a player-centered load of SCORES_TO_LOAD rows starts.
     /// </summary>
     public override bool LoadLeaderboard(GameServicesLeaderboard leaderboard)
     {
@@ -172,7 +171,7 @@ public class GameServicesGPGS : GameServices
             // OnScoreListLoaded fills. A cached load leaves the current board unchanged.
             this.m_currentLeaderBoard = gpgsLeaderboard;
             this.m_currentLeaderBoard.SetLoadState(GameServicesLeaderboard.LoadState.LOADING, false);
-            GooglePlayManager.instance.LoadPlayerCenteredScores(this.m_currentLeaderBoard.LeaderboardId, TranslateTimeSpan(this.m_currentLeaderBoard.TimeSpan), TranslateCollectionType(this.m_currentLeaderBoard.CollectionType), 0x19);
+            GooglePlayManager.instance.LoadPlayerCenteredScores(this.m_currentLeaderBoard.LeaderboardId, TranslateTimeSpan(this.m_currentLeaderBoard.TimeSpan), TranslateCollectionType(this.m_currentLeaderBoard.CollectionType), SCORES_TO_LOAD);
             // The time is stamped when the request is sent, not when it finishes, so a failed load
             // still holds back retries for 60 seconds.
             this.RegisterRequest(this.m_currentLeaderBoard);
