@@ -597,13 +597,13 @@ public abstract class GameServices
         {
             // Flat index is collection*3+span. Example: FriendsOnly(1) with AllTime(2) gives 5,
             // the last of the 6 slots.
-            int index = (((int)collection) * 3) + (int)span;
+            int index = (((int)collection) * TimeScopeTotal) + (int)span;
             return this.m_lastRequestTime[index];
         }
 
         public void SetLastReqTime(UserScope collection, TimeScope span)
         {
-            int index = (((int)collection) * 3) + (int)span;
+            int index = (((int)collection) * TimeScopeTotal) + (int)span;
             this.m_lastRequestTime[index] = Time.realtimeSinceStartup;
         }
     }

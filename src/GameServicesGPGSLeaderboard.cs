@@ -49,15 +49,15 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
         return this.m_playerIndex;
     }
 
-    internal void SetData(GPLeaderBoard gCLeaderBoard)
+    internal void SetData(GPLeaderBoard leaderBoard)
     {
-        if (gCLeaderBoard != null)
+        if (leaderBoard != null)
         {
-            this.m_scores = gCLeaderBoard.GetScoreList(GameServicesGPGS.TranslateCollectionType(this.m_collectionType), GameServicesGPGS.TranslateTimeSpan(this.m_collectionTimeSpan));
+            this.m_scores = leaderBoard.GetScoreList(GameServicesGPGS.TranslateCollectionType(this.m_collectionType), GameServicesGPGS.TranslateTimeSpan(this.m_collectionTimeSpan));
             // The provider reports a 1-based rank, and it is turned into a 0-based index below. An
             // unknown rank ends up negative, which the base class reads as the player not being
             // listed.
-            this.m_playerIndex = gCLeaderBoard.GetCurrentPlayerRank(GameServicesGPGS.TranslateTimeSpan(this.m_collectionTimeSpan), GameServicesGPGS.TranslateCollectionType(this.m_collectionType));
+            this.m_playerIndex = leaderBoard.GetCurrentPlayerRank(GameServicesGPGS.TranslateTimeSpan(this.m_collectionTimeSpan), GameServicesGPGS.TranslateCollectionType(this.m_collectionType));
             this.m_playerIndex--;
             base.BaseSetLoaded();
         }
