@@ -287,15 +287,15 @@ public class Inventory : MonoBehaviour
 		m_totalCoinsPrev = m_totalCoins = Game.Save.GetIntValue(GameSave.KeyInt.COINS);
 	}
 
-	public bool IsCharacterUnlocked(string p)
+	public bool IsCharacterUnlocked(string charId)
 	{
-		if (p == "monkey")
+		if (charId == "monkey")
 		{
 			return true;
 		}
 		for (int i = 0; i < m_unlockedCharacters.Count; ++i)
 		{
-			if (m_unlockedCharacters[i] == p)
+			if (m_unlockedCharacters[i] == charId)
 			{
 				return true;
 			}
@@ -307,13 +307,13 @@ public class Inventory : MonoBehaviour
 	/// Returns false if the character was already unlocked. Otherwise it saves the unlock, moves
 	/// the id between lists, submits the unlocked count as a score and saves the game.
 	/// </summary>
-	public bool UnlockCharacter(string p)
+	public bool UnlockCharacter(string charId)
 	{
-		if (!IsCharacterUnlocked(p))
+		if (!IsCharacterUnlocked(charId))
 		{
-			Game.Save.SetIntValue(p, 1);
-			m_lockedCharacters.Remove(p);
-			m_unlockedCharacters.Add(p);
+			Game.Save.SetIntValue(charId, 1);
+			m_lockedCharacters.Remove(charId);
+			m_unlockedCharacters.Add(charId);
 			if (Game.GameServices.NotNull())
 			{
 				Game.GameServices.SubmitScore(m_unlockedCharacters.Count, Scoreboard.GetLeaderboardIdCharacters(), true);

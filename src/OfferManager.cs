@@ -1053,7 +1053,7 @@ public class OfferManager : MonoBehaviour
         Game.Inventory.AddSessionCoins(m_coinsPerFriendPassed);
     }
 
-    internal void OnPassedDistance(float p)
+    internal void OnPassedDistance(float distance)
     {
         Game.Inventory.AddSessionCoins(m_coinsPerFriendPassed);
     }
