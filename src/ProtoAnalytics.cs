@@ -45,7 +45,7 @@ public static class ProtoAnalytics
     [System.NonSerialized]
     static Dictionary<string, object> m_offerParams     = new Dictionary<string, object>();
     [System.NonSerialized]
-    static Dictionary<string, object> m_offerParamsFormat2 = new Dictionary<string, object>();
+    static Dictionary<string, object> m_offerResultParams = new Dictionary<string, object>();
     [System.NonSerialized]
     static Dictionary<string, object> m_paramsBool      = new Dictionary<string, object>();
     [System.NonSerialized]
@@ -72,7 +72,7 @@ public static class ProtoAnalytics
 
         
         // The result is not checked here, so a rejected event goes unnoticed.
-        AnalyticsResult aRes                = Analytics.CustomEvent(EVENT_SESSION, m_sessionParams);
+        Analytics.CustomEvent(EVENT_SESSION, m_sessionParams);
     }
 
     public static void FinishedPachinko(int coinsWon, int time, bool won, int numPrizes)
@@ -87,7 +87,7 @@ public static class ProtoAnalytics
         // count outside the labels takes the nearest one.
         m_pachinkoParams[PARAM_NUM_PRIZES]  = NUMBERS[NUMBERS.ClampRange(numPrizes - 1)];
 
-        AnalyticsResult aRes                = Analytics.CustomEvent(EVENT_SESSION_PACHINKO, m_pachinkoParams);
+        Analytics.CustomEvent(EVENT_SESSION_PACHINKO, m_pachinkoParams);
     }
 
     public static void AcceptedOffer(string offerId, int coinsGained)
@@ -97,7 +97,7 @@ public static class ProtoAnalytics
 
         m_offerParams[PARAM_OFFER]          = offerId;
         m_offerParams[PARAM_COINS]          = coinsGained;
-        AnalyticsResult aRes                = Analytics.CustomEvent(EVENT_ACCEPTED_OFFER, m_offerParams);
+        Analytics.CustomEvent(EVENT_ACCEPTED_OFFER, m_offerParams);
     }
 
     public static void NotificationPromptResult(bool accepted)
@@ -133,9 +133,9 @@ public static class ProtoAnalytics
         if (ExtensionsObject.NotNull(Game.Debug) && Game.Debug.m_disableAnalytics)
             return;
 
-        m_offerParamsFormat2[PARAM_OFFER_ACCEPTED] = accepted;
+        m_offerResultParams[PARAM_OFFER_ACCEPTED] = accepted;
         // The offer id itself is the event name, so each offer becomes its own event.
-        AnalyticsResult aRes                = Analytics.CustomEvent(offerId, m_offerParamsFormat2);
+        AnalyticsResult aRes                = Analytics.CustomEvent(offerId, m_offerResultParams);
 
         if(aRes != AnalyticsResult.Ok)
         {
