@@ -77,7 +77,7 @@ public class Gib : EntityTemplated<GibTemplate>
         {
             // Fading starts 1 second before the lifetime ends. Note that m_ticker counts from the
             // splat, not from the spawn.
-            float fadeStart = this.Template.m_lifeTime - 1f;
+            float fadeStart = this.Template.m_lifeTime - FADE_TIME;
             if (!this.m_hasSplat)
             {
                 if (Time.timeSinceLevelLoad > (this.SpawnTime + this.m_delay))
@@ -88,15 +88,15 @@ public class Gib : EntityTemplated<GibTemplate>
             else
             {
                 this.m_ticker += Time.deltaTime;
-                if (this.m_ticker - Time.deltaTime < 0.2f)
+                if (this.m_ticker - Time.deltaTime < SPLAT_SCALE_TIME)
                 {
                     // Grows to m_targetScale over 0.2s; the frame that passes 0.2s still runs
                     // here and sets the full scale. Example: ticker 0.1 with target 2 gives scale 1.
-                    base.transform.SetLocalScale((this.m_targetScale * (this.m_ticker / 0.2f).ClampToCeiling(1f)));
+                    base.transform.SetLocalScale((this.m_targetScale * (this.m_ticker / SPLAT_SCALE_TIME).ClampToCeiling(1f)));
                 }
                 else if (this.m_ticker > fadeStart)
                 {
-                    base.transform.SetLocalScale((this.m_targetScale.Lerp(0f, ((this.m_ticker - fadeStart) / 1f).ClampToFloor(0f))));
+                    base.transform.SetLocalScale((this.m_targetScale.Lerp(0f, ((this.m_ticker - fadeStart) / FADE_TIME).ClampToFloor(0f))));
                 }
             }
         }
@@ -120,13 +120,13 @@ public class Gib : EntityTemplated<GibTemplate>
             if (hit.collider != null)
             {
                 this.Transform.position = hit.point;
-                this.m_delay = (0.1f * (hit.distance / this.Template.m_spread.Max));
+                this.m_delay = (SPLAT_TIME * (hit.distance / this.Template.m_spread.Max));
             }
             else
             {
                 Vector2 offset = sendDirection * distance;
                 this.Transform.position = (this.Transform.position.ToVector2() + offset);
-                this.m_delay = ((0.1f * offset.magnitude) / this.Template.m_spread.Max);
+                this.m_delay = ((SPLAT_TIME * offset.magnitude) / this.Template.m_spread.Max);
             }
             // The target scale comes from the rolled distance even when a wall cut the travel
             // short.
