@@ -64,19 +64,19 @@ public class CharacterPrizeRack : MonoBehaviour {
 
       // Lights alternate with a 0.4 s flash while prizes remain; with no prizes left every slot
       // goes dark and stops flashing.
-      bool show_lights = Game.Offers.NumPrizesAvailable == 0;
+      bool no_prizes_left = Game.Offers.NumPrizesAvailable == 0;
         
       bool spawned_new = false;
 
       for (int i=0; i<m_slots.Length; ++i) {
 
-        if (!show_lights) {
+        if (!no_prizes_left) {
           if (i%2 == 0) {
             m_slots[i].IsLit = true;
           } else {
             m_slots[i].IsLit = false;
           }
-          m_slots[i].FlashInterval = 0.4f;
+          m_slots[i].FlashInterval = GrabNode.PRIZE_FLASH_TIME;
         } else {
           m_slots[i].FlashInterval = 0;
           m_slots[i].IsLit = false;
