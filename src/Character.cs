@@ -10,7 +10,7 @@ public class Character : EntityTemplated<CharacterTemplate>
     private const float REGRAB_TIME     = 0.1f;
     private const float PACHINKO_COLLISION_RADIUS = 0.8f;
     // visual effect constants
-    private const float EAGLE_DEATH_TIME            = 3f;
+    private const float NUDGE_DETECT_TIME           = 3f;
     private const float NUDGE_DETECT_THRESHOLD      = 40f;
     private const float NUDGE_FORCE                 = 16f;
     private const float TIME_TILL_QUIET_TIME        = 60f;       // how long until we shun our characters
@@ -239,10 +239,10 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             m_collision.sharedMaterial = m_defaultPhysics.m_physicsMat;
         }
-        CircleCollider2D circlePhysicsMat = m_collision as CircleCollider2D;
-        if (circlePhysicsMat)
+        CircleCollider2D circleCollider = m_collision as CircleCollider2D;
+        if (circleCollider)
         {
-            circlePhysicsMat.radius = Game.Session.PachinkoMode ? PACHINKO_COLLISION_RADIUS : Template.m_collisionRadius;
+            circleCollider.radius = Game.Session.PachinkoMode ? PACHINKO_COLLISION_RADIUS : Template.m_collisionRadius;
         }
         m_gravity           = BASE_GRAVITY * m_currentPhysics.m_gravity;
         m_dragConnected     = BASE_DRAG_CONNECTED * m_currentPhysics.m_dragConnected;
@@ -520,7 +520,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 
                 // A player left slow and unattached for 3 seconds is kicked up and toward the
                 // screen centre, so they cannot sit stuck on scenery.
-                if( m_dislogeNudgeTimer > EAGLE_DEATH_TIME )
+                if( m_dislogeNudgeTimer > NUDGE_DETECT_TIME )
                 {
                     m_rigidbody.AddForce( new Vector2( NUDGE_FORCE * ExtensionsFloat.Sign( Transform.position.x ) * -0.5f, NUDGE_FORCE ), ForceMode2D.Impulse );
                     m_dislogeNudgeTimer = 0f;
