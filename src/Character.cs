@@ -316,8 +316,7 @@ public class Character : EntityTemplated<CharacterTemplate>
         m_lastGrabbedNode= null;
         m_forceJumping = false;
         m_regrabTimer    = 0;
-        Vector3 pos      = Transform.position;
-        m_startPos       = pos;
+        m_startPos       = Transform.position;
         DetachFromNode();
         InitSessionCommon();
     }
@@ -450,8 +449,8 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             // In pachinko the launch distance comes from where the body actually is, not from the
             // finger.
-            Vector2 click = Game.Session.PachinkoMode ? (Vector2)m_transform.position : (Vector2)m_trueClickPos;
-            float dist = Vector2.Distance( (Vector2)m_node.Transform.position, click );
+            Vector2 click = Game.Session.PachinkoMode ? m_transform.position : m_trueClickPos;
+            float dist = Vector2.Distance( m_node.Transform.position, click );
 
             // A jump only fires when the release point is farther from the node than the jump
             // mapping's lower input, so short taps do nothing.
@@ -1201,7 +1200,7 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             node.ExtendNode( false );
 
-            Vector2 jumpPos = (Vector2)node.Transform.position;
+            Vector2 jumpPos = node.Transform.position;
             // The character is placed 5 below the node and launched at the middle of the jump
             // range so it flies up into it.
             jumpPos.y -= 5f;
@@ -1243,7 +1242,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 
     private Vector2 GetJumpVector()
     {
-        Vector2 click = Game.Session.PachinkoMode ? (Vector2)m_transform.position : (Vector2)m_trueClickPos;
+        Vector2 click = Game.Session.PachinkoMode ? m_transform.position : m_trueClickPos;
         Vector2 vectorToNode = m_node.transform.position.ToVector2() - click;
 
         float distance = vectorToNode.magnitude;
@@ -1257,8 +1256,7 @@ public class Character : EntityTemplated<CharacterTemplate>
             vectorToNode *= m_jumpMapping.GetOutput(distance) * m_currentPhysics.m_jumpPower;
         }
 
-        Vector2 vecJump = vectorToNode;
-        return vecJump;
+        return vectorToNode;
     }
 
     private Vector2 DoJump( bool forceJumpUp = false )
