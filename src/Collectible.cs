@@ -70,8 +70,8 @@ public class Collectible : EntityTemplated<CollectibleTemplate> {
   /// <summary>
   /// sets up if we are going to draw once entity is reused
   /// </summary>
-  internal void SetSpawnStyle(bool m_pachinkoSpawn) {
-    m_pachinkoStyleSpawn = m_pachinkoSpawn;
+  internal void SetSpawnStyle(bool pachinkoSpawn) {
+    m_pachinkoStyleSpawn = pachinkoSpawn;
     if (m_pachinkoStyleSpawn) {
       m_spriteRender.enabled = false;
     }

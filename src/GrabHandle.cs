@@ -40,8 +40,8 @@ public class GrabHandle : MonoBehaviour
 		}
 	}
 
-	internal void SetRadius(float p)
+	internal void SetRadius(float radius)
 	{
-		m_collider.radius = p;
+		m_collider.radius = radius;
 	}
 }
