@@ -154,15 +154,15 @@ public class CharacterCarousel : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves a slot by one full row width (p = +1 to the back, -1 to the front) and swaps its
+    /// Moves a slot by one full row width (direction = +1 to the back, -1 to the front) and swaps its
     /// character.
     /// </summary>
-    private void WrapNode(SelectionSlot slot, int p)
+    private void WrapNode(SelectionSlot slot, int direction)
     {
         string prevChar = slot.GetCharacter();
         
         // ChangeScroll despawns the current character, so prevChar must be read first.
-        slot.ChangeScroll(p);
+        slot.ChangeScroll(direction);
         // Positions are refreshed before spawning so the new character appears at the wrapped
         // spot.
         SetNodePositions();
@@ -174,9 +174,9 @@ public class CharacterCarousel : MonoBehaviour
             int charIndex = 0;
             // Both ends shift together so the visible window of characters stays contiguous,
             // wrapping around the list.
-            m_charIndexLeft = ExtensionsInt.Wrap(m_charIndexLeft + p, 0, m_characters.Count);
-            m_charIndexRight = ExtensionsInt.Wrap(m_charIndexRight + p, 0, m_characters.Count);
-            charIndex = (p < 0) ? m_charIndexLeft : m_charIndexRight;
+            m_charIndexLeft = ExtensionsInt.Wrap(m_charIndexLeft + direction, 0, m_characters.Count);
+            m_charIndexRight = ExtensionsInt.Wrap(m_charIndexRight + direction, 0, m_characters.Count);
+            charIndex = (direction < 0) ? m_charIndexLeft : m_charIndexRight;
             slot.SetCharacter(m_characters[charIndex]);
         }
         else

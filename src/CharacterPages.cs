@@ -224,14 +224,14 @@ public class CharacterPages : MonoBehaviour
             }
         }
 
-        internal void SetOffset(float p)
+        internal void SetOffset(float offset)
         {
-            m_offset = p;
+            m_offset = offset;
         }
 
-        internal void ShiftOffset(float p)
+        internal void ShiftOffset(float shift)
         {
-            m_offset += p;
+            m_offset += shift;
         }
 
         internal void SetScroll(float scroll)
@@ -534,12 +534,12 @@ public class CharacterPages : MonoBehaviour
 
 
 
-    void SetPage(int p)
+    void SetPage(int page)
     {
-        if (p != m_page)
+        if (page != m_page)
         {
-            int direction = p - m_page;
-            m_page = p;
+            int direction = page - m_page;
+            m_page = page;
             SetDotNav();
             ShiftPages(direction);
         }
