@@ -10,7 +10,7 @@ public class Character : EntityTemplated<CharacterTemplate>
     private const float REGRAB_TIME     = 0.1f;
     private const float PACHINKO_COLLISION_RADIUS = 0.8f;
     // visual effect constants
-    private const float EAGLE_DEATH_TIME            = 3f;
+    private const float NUDGE_DETECT_TIME           = 3f;
     private const float NUDGE_DETECT_THRESHOLD      = 40f;
     private const float NUDGE_FORCE                 = 16f;
     private const float TIME_TILL_QUIET_TIME        = 60f;       // how long until we shun our characters
@@ -239,10 +239,10 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             m_collision.sharedMaterial = m_defaultPhysics.m_physicsMat;
         }
-        CircleCollider2D circlePhysicsMat = m_collision as CircleCollider2D;
-        if (circlePhysicsMat)
+        CircleCollider2D circleCollider = m_collision as CircleCollider2D;
+        if (circleCollider)
         {
-            circlePhysicsMat.radius = Game.Session.PachinkoMode ? PACHINKO_COLLISION_RADIUS : Template.m_collisionRadius;
+            circleCollider.radius = Game.Session.PachinkoMode ? PACHINKO_COLLISION_RADIUS : Template.m_collisionRadius;
         }
         m_gravity           = BASE_GRAVITY * m_currentPhysics.m_gravity;
         m_dragConnected     = BASE_DRAG_CONNECTED * m_currentPhysics.m_dragConnected;
@@ -316,8 +316,7 @@ public class Character : EntityTemplated<CharacterTemplate>
         m_lastGrabbedNode= null;
         m_forceJumping = false;
         m_regrabTimer    = 0;
-        Vector3 pos      = Transform.position;
-        m_startPos       = pos;
+        m_startPos       = Transform.position;
         DetachFromNode();
         InitSessionCommon();
     }
@@ -450,8 +449,8 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             // In pachinko the launch distance comes from where the body actually is, not from the
             // finger.
-            Vector2 click = Game.Session.PachinkoMode ? (Vector2)m_transform.position : (Vector2)m_trueClickPos;
-            float dist = Vector2.Distance( (Vector2)m_node.Transform.position, click );
+            Vector2 click = Game.Session.PachinkoMode ? m_transform.position : m_trueClickPos;
+            float dist = Vector2.Distance( m_node.Transform.position, click );
 
             // A jump only fires when the release point is farther from the node than the jump
             // mapping's lower input, so short taps do nothing.
@@ -520,7 +519,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 
                 // A player left slow and unattached for 3 seconds is kicked up and toward the
                 // screen centre, so they cannot sit stuck on scenery.
-                if( m_dislogeNudgeTimer > EAGLE_DEATH_TIME )
+                if( m_dislogeNudgeTimer > NUDGE_DETECT_TIME )
                 {
                     m_rigidbody.AddForce( new Vector2( NUDGE_FORCE * ExtensionsFloat.Sign( Transform.position.x ) * -0.5f, NUDGE_FORCE ), ForceMode2D.Impulse );
                     m_dislogeNudgeTimer = 0f;
@@ -1201,7 +1200,7 @@ public class Character : EntityTemplated<CharacterTemplate>
         {
             node.ExtendNode( false );
 
-            Vector2 jumpPos = (Vector2)node.Transform.position;
+            Vector2 jumpPos = node.Transform.position;
             // The character is placed 5 below the node and launched at the middle of the jump
             // range so it flies up into it.
             jumpPos.y -= 5f;
@@ -1243,7 +1242,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 
     private Vector2 GetJumpVector()
     {
-        Vector2 click = Game.Session.PachinkoMode ? (Vector2)m_transform.position : (Vector2)m_trueClickPos;
+        Vector2 click = Game.Session.PachinkoMode ? m_transform.position : m_trueClickPos;
         Vector2 vectorToNode = m_node.transform.position.ToVector2() - click;
 
         float distance = vectorToNode.magnitude;
@@ -1257,8 +1256,7 @@ public class Character : EntityTemplated<CharacterTemplate>
             vectorToNode *= m_jumpMapping.GetOutput(distance) * m_currentPhysics.m_jumpPower;
         }
 
-        Vector2 vecJump = vectorToNode;
-        return vecJump;
+        return vectorToNode;
     }
 
     private Vector2 DoJump( bool forceJumpUp = false )
