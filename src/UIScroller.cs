@@ -80,11 +80,11 @@ public class UIScroller : MonoBehaviour
         m_rects[index].Transform.anchoredPosition = new Vector2(absDist, m_rects[index].Transform.anchoredPosition.y);
     }
 
-    internal void SetPage(int m_pages, string title)
+    internal void SetPage(int page, string title)
     {
         if (m_dots.NotNull())
         {
-            m_dots.SetSelectedPage(m_pages);
+            m_dots.SetSelectedPage(page);
         }
         if (m_pageTitle)
         {
