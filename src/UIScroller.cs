@@ -115,9 +115,9 @@ public class UIScroller : MonoBehaviour
     {
         ShowRetakeIcon();
         Game.UI.DoPhotoFlash();
-        string qrData = null;
-        RenderTexture texture = Game.Level.CharSelect.TakeScreenie(ref qrData);
-        // qrData is filled in by TakeScreenie through the ref and can stay null.
-        Game.UI.PhotoDialog.Show(texture, qrData);//easy peasey lemon squeezey
+        string shareText = null;
+        RenderTexture texture = Game.Level.CharSelect.TakeScreenie(ref shareText);
+        // shareText is filled in by TakeScreenie through the ref and can stay null.
+        Game.UI.PhotoDialog.Show(texture, shareText);//easy peasey lemon squeezey
     }
 }
