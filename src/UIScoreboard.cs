@@ -65,7 +65,7 @@ public class UIScoreboard : MonoBehaviour
 		// One fewer clone than slots, because the serialized template fills the last slot.
 		for (int i = 0; i < NUM_FRIEND_SCORES - 1; i++)
 		{
-			UIScoreboardRecord score = (UIScoreboardRecord)Instantiate(m_friendScore);
+			UIScoreboardRecord score = Instantiate(m_friendScore);
 			score.transform.SetParent(rectT, true);
 			
 			m_friendScores.Add(score);
