@@ -108,8 +108,8 @@ public class UIScoreboard : MonoBehaviour
 		int myBest = Game.Scoreboard.GetMyBest();
 
 		// Player's own marker starts one past the best, e.g. best 120 puts it at 121.
-		int friendScoreValue  = myBest + 1;
-		float friendScore = friendScoreValue;
+		int myScoreValue  = myBest + 1;
+		float myScoreLocation = myScoreValue;
 
 		float previousScoreLocation = 0;
 		
@@ -135,10 +135,10 @@ public class UIScoreboard : MonoBehaviour
 
 			// If the player's marker would crowd this slot, it is pushed up by MIN_SPACING and
 			// becomes the new reference.
-			if(actualScoreValue >= friendScore && friendScore >= previousScoreLocation && friendScore < previousScoreLocation + MIN_SPACING)
+			if(actualScoreValue >= myScoreLocation && myScoreLocation >= previousScoreLocation && myScoreLocation < previousScoreLocation + MIN_SPACING)
 			{
-				friendScore = previousScoreLocation + MIN_SPACING;
-				previousScoreLocation = friendScore;
+				myScoreLocation = previousScoreLocation + MIN_SPACING;
+				previousScoreLocation = myScoreLocation;
 			}
 			
 			// Each record sits at least MIN_SPACING above the previous one so labels do not
@@ -168,7 +168,7 @@ public class UIScoreboard : MonoBehaviour
 				name = StringTable.GetString("ME");
 			}
 
-			m_myScore.PushRecord(new GameServicesLeaderboard.GameServicesLeaderboardRow(0, name, name, friendScoreValue, Game.GameServices.GetCurrentPlayerAvatar()), friendScore);
+			m_myScore.PushRecord(new GameServicesLeaderboard.GameServicesLeaderboardRow(0, name, name, myScoreValue, Game.GameServices.GetCurrentPlayerAvatar()), myScoreLocation);
 			
 		}
 		else
