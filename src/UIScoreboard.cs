@@ -103,7 +103,7 @@ public class UIScoreboard : MonoBehaviour
 		GameServicesLeaderboard.GameServicesLeaderboardRow score = new GameServicesLeaderboard.GameServicesLeaderboardRow();
 
 		// The ring fills from slot 0 and wraps, so more scores than slots overwrite earlier slots.
-		int prevFriendScoreIndex = m_indexBottom;
+		int friendSlotIndex = m_indexBottom;
 
 		int myBest = Game.Scoreboard.GetMyBest();
 
@@ -145,14 +145,14 @@ public class UIScoreboard : MonoBehaviour
 			// overlap.
 			float clampedScore = actualScoreValue.ClampToFloor(previousScoreLocation + MIN_SPACING);
 			
-			m_friendScores[prevFriendScoreIndex].PushRecord(score, clampedScore);
+			m_friendScores[friendSlotIndex].PushRecord(score, clampedScore);
 			
 			previousScoreLocation = clampedScore;
 			
-			prevFriendScoreIndex ++;
-			if(prevFriendScoreIndex >= NUM_FRIEND_SCORES)
+			friendSlotIndex ++;
+			if(friendSlotIndex >= NUM_FRIEND_SCORES)
 			{
-				prevFriendScoreIndex = 0;
+				friendSlotIndex = 0;
 			}
 		}
 		
