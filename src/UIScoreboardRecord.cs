@@ -89,7 +89,7 @@ public class UIScoreboardRecord : MonoBehaviour
         /// </summary>
         internal void DistanceMarkShiftUp()
         {
-            int score = (int)m_record.Score + 50;
+            int score = (int)m_record.Score + UIScoreboard.DISTANCE_MARKER_INTERVAL;
             string scoreText = score.ToString();
             // The row is rebuilt rather than edited, so the marker's display name, id and avatar
             // are always empty after the first shift.
