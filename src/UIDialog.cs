@@ -79,8 +79,7 @@ public class UIDialog : MonoBehaviour
 	/// </summary>
 	public bool IsShowingDialog()
 	{
-		bool ret = true;
-		return gameObject.activeSelf == ret;
+		return gameObject.activeSelf;
 	}
 
 	/// <summary>
