@@ -65,7 +65,7 @@ public class UIScoreboard : MonoBehaviour
 		// One fewer clone than slots, because the serialized template fills the last slot.
 		for (int i = 0; i < NUM_FRIEND_SCORES - 1; i++)
 		{
-			UIScoreboardRecord score = (UIScoreboardRecord)Instantiate(m_friendScore);
+			UIScoreboardRecord score = Instantiate(m_friendScore);
 			score.transform.SetParent(rectT, true);
 			
 			m_friendScores.Add(score);
@@ -103,13 +103,13 @@ public class UIScoreboard : MonoBehaviour
 		GameServicesLeaderboard.GameServicesLeaderboardRow score = new GameServicesLeaderboard.GameServicesLeaderboardRow();
 
 		// The ring fills from slot 0 and wraps, so more scores than slots overwrite earlier slots.
-		int prevFriendScoreIndex = m_indexBottom;
+		int friendSlotIndex = m_indexBottom;
 
 		int myBest = Game.Scoreboard.GetMyBest();
 
 		// Player's own marker starts one past the best, e.g. best 120 puts it at 121.
-		int friendScoreValue  = myBest + 1;
-		float friendScore = friendScoreValue;
+		int myScoreValue  = myBest + 1;
+		float myScoreLocation = myScoreValue;
 
 		float previousScoreLocation = 0;
 		
@@ -135,24 +135,24 @@ public class UIScoreboard : MonoBehaviour
 
 			// If the player's marker would crowd this slot, it is pushed up by MIN_SPACING and
 			// becomes the new reference.
-			if(actualScoreValue >= friendScore && friendScore >= previousScoreLocation && friendScore < previousScoreLocation + MIN_SPACING)
+			if(actualScoreValue >= myScoreLocation && myScoreLocation >= previousScoreLocation && myScoreLocation < previousScoreLocation + MIN_SPACING)
 			{
-				friendScore = previousScoreLocation + MIN_SPACING;
-				previousScoreLocation = friendScore;
+				myScoreLocation = previousScoreLocation + MIN_SPACING;
+				previousScoreLocation = myScoreLocation;
 			}
 			
 			// Each record sits at least MIN_SPACING above the previous one so labels do not
 			// overlap.
 			float clampedScore = actualScoreValue.ClampToFloor(previousScoreLocation + MIN_SPACING);
 			
-			m_friendScores[prevFriendScoreIndex].PushRecord(score, clampedScore);
+			m_friendScores[friendSlotIndex].PushRecord(score, clampedScore);
 			
 			previousScoreLocation = clampedScore;
 			
-			prevFriendScoreIndex ++;
-			if(prevFriendScoreIndex >= NUM_FRIEND_SCORES)
+			friendSlotIndex ++;
+			if(friendSlotIndex >= NUM_FRIEND_SCORES)
 			{
-				prevFriendScoreIndex = 0;
+				friendSlotIndex = 0;
 			}
 		}
 		
@@ -168,7 +168,7 @@ public class UIScoreboard : MonoBehaviour
 				name = StringTable.GetString("ME");
 			}
 
-			m_myScore.PushRecord(new GameServicesLeaderboard.GameServicesLeaderboardRow(0, name, name, friendScoreValue, Game.GameServices.GetCurrentPlayerAvatar()), friendScore);
+			m_myScore.PushRecord(new GameServicesLeaderboard.GameServicesLeaderboardRow(0, name, name, myScoreValue, Game.GameServices.GetCurrentPlayerAvatar()), myScoreLocation);
 			
 		}
 		else

@@ -80,11 +80,11 @@ public class UIScroller : MonoBehaviour
         m_rects[index].Transform.anchoredPosition = new Vector2(absDist, m_rects[index].Transform.anchoredPosition.y);
     }
 
-    internal void SetPage(int m_pages, string title)
+    internal void SetPage(int page, string title)
     {
         if (m_dots.NotNull())
         {
-            m_dots.SetSelectedPage(m_pages);
+            m_dots.SetSelectedPage(page);
         }
         if (m_pageTitle)
         {
@@ -115,9 +115,9 @@ public class UIScroller : MonoBehaviour
     {
         ShowRetakeIcon();
         Game.UI.DoPhotoFlash();
-        string qrData = null;
-        RenderTexture texture = Game.Level.CharSelect.TakeScreenie(ref qrData);
-        // qrData is filled in by TakeScreenie through the ref and can stay null.
-        Game.UI.PhotoDialog.Show(texture, qrData);//easy peasey lemon squeezey
+        string shareText = null;
+        RenderTexture texture = Game.Level.CharSelect.TakeScreenie(ref shareText);
+        // shareText is filled in by TakeScreenie through the ref and can stay null.
+        Game.UI.PhotoDialog.Show(texture, shareText);//easy peasey lemon squeezey
     }
 }
