@@ -91,8 +91,8 @@ public class UIScoreboardRecord : MonoBehaviour
         {
             int score = (int)m_record.Score + UIScoreboard.DISTANCE_MARKER_INTERVAL;
             string scoreText = score.ToString();
-            // The row is rebuilt rather than edited, so the marker's display name, id and avatar
-            // are always empty after the first shift.
+            // The row is rebuilt rather than edited, so after the first shift the marker's id and
+            // avatar are empty and its display name is its score text.
             m_record = new GameServicesLeaderboard.GameServicesLeaderboardRow(0, string.Empty, scoreText, score, null);
             // The marker's height equals its score, so the label and its position stay matched.
             m_distance = Score;
