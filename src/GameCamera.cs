@@ -392,9 +392,9 @@ public class GameCamera : MonoBehaviour
         m_minHeight = 0f;        
     }
 
-    internal void ShiftPosition(float p)
+    internal void ShiftPosition(float shift)
     {
-        m_position.y += p;
+        m_position.y += shift;
 
         // Moves the transform at once so reads made before the next LateUpdate see the shifted y.
         transform.SetAbsolutePosY(m_position.y);

@@ -455,9 +455,9 @@ public class Level : MonoBehaviour
     /// <summary>
     /// Shifts only the normal background's panels.
     /// </summary>
-    internal void ShiftBackgroundPanels(float p)
+    internal void ShiftBackgroundPanels(float shift)
     {
-        m_backgroundNormal.Shift(p);
+        m_backgroundNormal.Shift(shift);
     }
     /// <summary>
     /// Setting the flag to the value it already has is only logged, and the flag is still written.

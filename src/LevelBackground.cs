@@ -107,11 +107,11 @@ public class LevelBackground : MonoBehaviour
         }
     }
 
-    internal void Shift(float p)
+    internal void Shift(float shift)
     {
         for(int i = 0; i < m_panels.Length; ++i)
         {
-            m_panels[i].Shift(p);
+            m_panels[i].Shift(shift);
         }
     }
 }

@@ -28,8 +28,8 @@ public class LevelBackgroundPanel : MonoBehaviour
         m_halfHeight = m_bgRenderer.bounds.extents.y;
     }
 
-    internal void Shift(float p)
+    internal void Shift(float shift)
     {
-        m_transform.SetAbsolutePosY(m_transform.position.y + p);
+        m_transform.SetAbsolutePosY(m_transform.position.y + shift);
     }
 }
