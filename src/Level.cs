@@ -462,13 +462,13 @@ public class Level : MonoBehaviour
     /// <summary>
     /// Setting the flag to the value it already has is only logged, and the flag is still written.
     /// </summary>
-    internal void SetBossInPlay(bool p)
+    internal void SetBossInPlay(bool inPlay)
     {
-        if (m_bossInPlay == p)
+        if (m_bossInPlay == inPlay)
         {
             Debug.Log("SetBossInPlay Error " + (m_bossInPlay ? "Already a boss" : "No Boss"));
         }
-        m_bossInPlay = p;
+        m_bossInPlay = inPlay;
     }
 
     /// <summary>

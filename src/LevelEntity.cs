@@ -29,9 +29,9 @@ public class LevelEntity : EntityBase
     {
         get { return m_spawnTime; }
     }
-    public void SetExtraCullHeight(float c)
+    public void SetExtraCullHeight(float height)
     {
-        m_extraCullHeight = c.ClampToFloor(0.0f);
+        m_extraCullHeight = height.ClampToFloor(0.0f);
     }
 
     protected LevelPlaceholder m_spawnPlaceholder = null;
