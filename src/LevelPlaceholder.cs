@@ -79,7 +79,7 @@ public abstract class LevelPlaceholder : MonoBehaviour
 			e.SetSpawnPlaceholder(this);
 
             string trackEntity = null;
-            string template2 = null;
+            string trackTemplate = null;
             // Only the first wave decides which track decoration is drawn.
             PeriodicMovement.Wave movement = MoveParams.GetMovement(0);
 
@@ -88,9 +88,9 @@ public abstract class LevelPlaceholder : MonoBehaviour
                 if (movement.IsCircularMoving())
                 {
                     trackEntity = "trackCircular";
-                    template2 = null;
+                    trackTemplate = null;
 
-                    LevelDecorationCircle track = Game.Entities.Spawn(trackEntity, template2, pos) as LevelDecorationCircle;
+                    LevelDecorationCircle track = Game.Entities.Spawn(trackEntity, trackTemplate, pos) as LevelDecorationCircle;
                     if (track)
                     {
                         track.Transform.parent = Game.Level.LevelEntityContainer;
@@ -101,13 +101,13 @@ public abstract class LevelPlaceholder : MonoBehaviour
                 {
                     trackEntity = "trackLinear";
                     // Grab nodes get a different linear track look from other entities.
-                    template2 = e is GrabNode ? "trackLinearNode" : "trackLinearTrack";
+                    trackTemplate = e is GrabNode ? "trackLinearNode" : "trackLinearTrack";
                     Vector2 offset = movement.Offset;
                     // The track direction is flipped with the entity, so a mirrored chunk draws
                     // its track pointing the mirrored way.
                     offset.x *= e.Mirroring;
                     // The track is rotated to the offset's angle and later sized to its length.
-                    LevelDecorationTrack track = Game.Entities.Spawn(trackEntity, template2, pos, Quaternion.Euler(new Vector3(0.0f, 0.0f, offset.ToDegrees()))) as LevelDecorationTrack;
+                    LevelDecorationTrack track = Game.Entities.Spawn(trackEntity, trackTemplate, pos, Quaternion.Euler(new Vector3(0.0f, 0.0f, offset.ToDegrees()))) as LevelDecorationTrack;
                     if (track)
                     {
                         track.Transform.parent = Game.Level.LevelEntityContainer;
