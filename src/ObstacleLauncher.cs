@@ -77,9 +77,9 @@ public class ObstacleLauncher : EntityTemplated<ObstacleLauncherTemplate>
         if (mirror)
         {
             // Mirroring flips the horizontal component, e.g. 30 degrees becomes 150 degrees.
-            Vector2 angle = m_angle.DegreesToVector();
-            angle.x *= -1.0f;
-            m_angle = angle.ToDegrees();
+            Vector2 direction = m_angle.DegreesToVector();
+            direction.x *= -1.0f;
+            m_angle = direction.ToDegrees();
         }
 
         m_transform.SetLocalRotZ(m_angle);
