@@ -29,7 +29,7 @@ public class ObstacleSquasher : EntityTemplated<ObstacleSquasherTemplate>
     private float m_targetVariation = 6.0f;
     private float m_ticker;
     private State m_state;
-    private float m_homingStartDist;
+    private float m_homingStartHeight;
     private float m_randomOffset;
 
     [SerializeField, SoundGroup]
@@ -47,7 +47,7 @@ public class ObstacleSquasher : EntityTemplated<ObstacleSquasherTemplate>
 
         // Remembers the spawn height so homing stops once the crusher has drifted beyond
         // m_homingFollowDist.
-        m_homingStartDist = m_spawnPos.y;
+        m_homingStartHeight = m_spawnPos.y;
         m_state = State.NORMAL;
 
         // The homing template marks a boss as in play until it despawns.
@@ -131,7 +131,7 @@ public class ObstacleSquasher : EntityTemplated<ObstacleSquasherTemplate>
 
             if (Template.IsHoming && m_ticker > switchTime && lastTicker <= switchTime)
             {
-                if ((m_spawnPos.y - m_homingStartDist).Abs() < Template.m_homingFollowDist)
+                if ((m_spawnPos.y - m_homingStartHeight).Abs() < Template.m_homingFollowDist)
                 {
                     // Pseudo random offset from level time, in the range 0 to below 6.
                     m_randomOffset = (Time.timeSinceLevelLoad * 5.0f) % m_targetVariation;
@@ -176,7 +176,7 @@ public class ObstacleSquasher : EntityTemplated<ObstacleSquasherTemplate>
         else
         {
             // Homing crushers within follow distance pass true here to keep following.
-            UpdateLevelEntity(LevelEntity.MoveOption.NORMAL, Template.IsHoming && (m_spawnPos.y - m_homingStartDist).Abs() < Template.m_homingFollowDist);
+            UpdateLevelEntity(LevelEntity.MoveOption.NORMAL, Template.IsHoming && (m_spawnPos.y - m_homingStartHeight).Abs() < Template.m_homingFollowDist);
         }
     }
 
