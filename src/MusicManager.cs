@@ -225,7 +225,7 @@ public class TrackLevel
     /// Loads each named clip once; a repeated name reuses the clip already loaded, and a missing
     /// clip is left out of the order.
     /// </summary>
-    public void Init( StringBuilder m_pathBuild , string m_basePath)
+    public void Init( StringBuilder pathBuild , string basePath)
     {
         if(m_clips.Count != 0)
         {
@@ -246,11 +246,11 @@ public class TrackLevel
             }
             if (found)
             {
-                m_pathBuild.Length = 0;
-                m_pathBuild.Append(m_basePath);
-                m_pathBuild.Append(m_chunks[i]);
+                pathBuild.Length = 0;
+                pathBuild.Append(basePath);
+                pathBuild.Append(m_chunks[i]);
 
-                AudioClip ac = Resources.Load(m_pathBuild.ToString()) as AudioClip;
+                AudioClip ac = Resources.Load(pathBuild.ToString()) as AudioClip;
                 if (ac != null)
                 {
                     m_clips.Add(ac);
@@ -258,7 +258,7 @@ public class TrackLevel
                 }
                 else
                 {
-                    Debug.LogError("Song Init: missing chunk " + m_pathBuild.ToString() );
+                    Debug.LogError("Song Init: missing chunk " + pathBuild.ToString() );
                 }
             }
             else
@@ -302,11 +302,11 @@ public class MusicManagerSong : MonoBehaviour
     internal void Init(MusicManager manager)
     {
         m_manager = manager;
-        StringBuilder m_pathBuild = new StringBuilder(64);
+        StringBuilder pathBuild = new StringBuilder(64);
 
         for(int i=0; i< m_trackLevels.Count; i++)
         {
-            m_trackLevels[i].Init(m_pathBuild, m_basePath);
+            m_trackLevels[i].Init(pathBuild, m_basePath);
         }
 
         m_lastPlayedPosition = 0;
