@@ -234,17 +234,17 @@ public class TrackLevel
         
         for (int i = 0; i < m_chunks.Count; i++)
         {
-            bool found = true;
+            bool notLoaded = true;
             int j = 0;
             for (; j < m_clips.Count; j++)
             {
                 if (m_chunks[i] == m_clips[j].name)
                 {
-                    found = false;
+                    notLoaded = false;
                     break;
                 }
             }
-            if (found)
+            if (notLoaded)
             {
                 pathBuild.Length = 0;
                 pathBuild.Append(basePath);
