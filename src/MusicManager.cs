@@ -336,19 +336,19 @@ public class MusicManagerSong : MonoBehaviour
     /// Levels above the last one are clamped to it; a real change continues from the chunk after
     /// the old level's current one.
     /// </summary>
-    internal void SwitchLevel(int t)
+    internal void SwitchLevel(int level)
     {
-        if (t > m_trackLevels.Count - 1)
+        if (level > m_trackLevels.Count - 1)
         {
-            t = m_trackLevels.Count - 1;
+            level = m_trackLevels.Count - 1;
         }
 
         m_forceChunkPosition = null;
 
-        if (m_currentLevel != t)
+        if (m_currentLevel != level)
         {
             m_forceChunkPosition = m_trackLevels[m_currentLevel].ChunkPosition + 1;
-            m_currentLevel = t;
+            m_currentLevel = level;
         }
     }
 
