@@ -147,10 +147,10 @@ public class LevelChunk : MonoBehaviour
         Gizmos.color = new Color32(200, 200, 255, 255);
 
         // Draws the chunk's outline from its origin up to its height, 8.85 units wide.
-        Gizmos.DrawLine(transform.position + new Vector3(-4.425f, 0, 0), transform.position + new Vector3(-4.425f, m_height, 0));
-        Gizmos.DrawLine(transform.position + new Vector3(4.425f, 0, 0), transform.position + new Vector3(4.425f, m_height, 0));
+        Gizmos.DrawLine(transform.position + new Vector3(-LevelDefines.LEVEL_WIDTH, 0, 0), transform.position + new Vector3(-LevelDefines.LEVEL_WIDTH, m_height, 0));
+        Gizmos.DrawLine(transform.position + new Vector3(LevelDefines.LEVEL_WIDTH, 0, 0), transform.position + new Vector3(LevelDefines.LEVEL_WIDTH, m_height, 0));
 
-        Gizmos.DrawLine(transform.position + new Vector3(-4.425f, 0, 0), transform.position + new Vector3(4.425f, 0, 0));
-        Gizmos.DrawLine(transform.position + new Vector3(-4.425f, m_height, 0), transform.position + new Vector3(4.425f, m_height, 0));
+        Gizmos.DrawLine(transform.position + new Vector3(-LevelDefines.LEVEL_WIDTH, 0, 0), transform.position + new Vector3(LevelDefines.LEVEL_WIDTH, 0, 0));
+        Gizmos.DrawLine(transform.position + new Vector3(-LevelDefines.LEVEL_WIDTH, m_height, 0), transform.position + new Vector3(LevelDefines.LEVEL_WIDTH, m_height, 0));
     }
 }
