@@ -131,7 +131,7 @@ public class LevelEntity : EntityBase
         {
             float compareHeight = m_transform.position.y + m_extraCullHeight;
             // Culled 10 units below the camera's bottom edge, and only while a session is playing.
-            float cullHeight = Game.Camera.BoundSouth - 10.0f;
+            float cullHeight = Game.Camera.BoundSouth - LevelDefines.UNSPAWN_THRESHOLD;
 
             if (compareHeight <= cullHeight && Game.Session.Playing)
             {
