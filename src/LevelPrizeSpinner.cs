@@ -330,7 +330,7 @@ public class LevelPrizeSpinner : EntityTemplated<LevelPrizeSpinnerTemplate>
         {
             Game.Inventory.AddSessionCoins(GetPrizeCoinsAmount());
 
-            m_coins = ((Component)Game.Entities.SpawnParticle("luckySlingCoins", Transform.position)).GetComponent<ParticleSystem>();
+            m_coins = Game.Entities.SpawnParticle("luckySlingCoins", Transform.position).GetComponent<ParticleSystem>();
             // The coin shower lasts one second per 100 coins, for example 2.5 s for 250.
             LeanTween.delayedCall(GetPrizeCoinsAmount() / 100.0f, StopCoins);
         }

@@ -53,7 +53,7 @@ public class LevelProjectile : EntityTemplated<LevelProjectileTemplate>
 
         if (Template.m_particleAttached.NotNullOrEmpty())
         {
-            m_particleAttached = Game.Entities.SpawnParticle(Template.m_particleAttached, Position) as EntityParticle;
+            m_particleAttached = Game.Entities.SpawnParticle(Template.m_particleAttached, Position);
             if (m_particleAttached != null)
             {
                 m_particleAttached.gameObject.transform.SetParent(Transform);
