@@ -283,7 +283,6 @@ public class LevelSpawner : MonoBehaviour
         {
             Debug.Log("SelectChunk No valid Chunk Selections!!");
         }
-        LevelChunk chunk = m_chunkSelector.SelectObject();
-        return chunk;
+        return m_chunkSelector.SelectObject();
     }
 }

@@ -214,9 +214,7 @@ public class TrackLevel
 
             m_chunkPosition = ExtensionsInt.Wrap(m_chunkPosition, 0, m_ordering.Count);
 
-            AudioClip ret = m_clips[m_ordering[m_chunkPosition]];
-
-            return ret;
+            return m_clips[m_ordering[m_chunkPosition]];
         }
         return null;
     }
