@@ -455,20 +455,20 @@ public class Level : MonoBehaviour
     /// <summary>
     /// Shifts only the normal background's panels.
     /// </summary>
-    internal void ShiftBackgroundPanels(float p)
+    internal void ShiftBackgroundPanels(float shift)
     {
-        m_backgroundNormal.Shift(p);
+        m_backgroundNormal.Shift(shift);
     }
     /// <summary>
     /// Setting the flag to the value it already has is only logged, and the flag is still written.
     /// </summary>
-    internal void SetBossInPlay(bool p)
+    internal void SetBossInPlay(bool inPlay)
     {
-        if (m_bossInPlay == p)
+        if (m_bossInPlay == inPlay)
         {
             Debug.Log("SetBossInPlay Error " + (m_bossInPlay ? "Already a boss" : "No Boss"));
         }
-        m_bossInPlay = p;
+        m_bossInPlay = inPlay;
     }
 
     /// <summary>

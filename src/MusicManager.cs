@@ -214,9 +214,7 @@ public class TrackLevel
 
             m_chunkPosition = ExtensionsInt.Wrap(m_chunkPosition, 0, m_ordering.Count);
 
-            AudioClip ret = m_clips[m_ordering[m_chunkPosition]];
-
-            return ret;
+            return m_clips[m_ordering[m_chunkPosition]];
         }
         return null;
     }
@@ -225,7 +223,7 @@ public class TrackLevel
     /// Loads each named clip once; a repeated name reuses the clip already loaded, and a missing
     /// clip is left out of the order.
     /// </summary>
-    public void Init( StringBuilder m_pathBuild , string m_basePath)
+    public void Init( StringBuilder pathBuild , string basePath)
     {
         if(m_clips.Count != 0)
         {
@@ -234,23 +232,23 @@ public class TrackLevel
         
         for (int i = 0; i < m_chunks.Count; i++)
         {
-            bool found = true;
+            bool notLoaded = true;
             int j = 0;
             for (; j < m_clips.Count; j++)
             {
                 if (m_chunks[i] == m_clips[j].name)
                 {
-                    found = false;
+                    notLoaded = false;
                     break;
                 }
             }
-            if (found)
+            if (notLoaded)
             {
-                m_pathBuild.Length = 0;
-                m_pathBuild.Append(m_basePath);
-                m_pathBuild.Append(m_chunks[i]);
+                pathBuild.Length = 0;
+                pathBuild.Append(basePath);
+                pathBuild.Append(m_chunks[i]);
 
-                AudioClip ac = Resources.Load(m_pathBuild.ToString()) as AudioClip;
+                AudioClip ac = Resources.Load(pathBuild.ToString()) as AudioClip;
                 if (ac != null)
                 {
                     m_clips.Add(ac);
@@ -258,7 +256,7 @@ public class TrackLevel
                 }
                 else
                 {
-                    Debug.LogError("Song Init: missing chunk " + m_pathBuild.ToString() );
+                    Debug.LogError("Song Init: missing chunk " + pathBuild.ToString() );
                 }
             }
             else
@@ -302,11 +300,11 @@ public class MusicManagerSong : MonoBehaviour
     internal void Init(MusicManager manager)
     {
         m_manager = manager;
-        StringBuilder m_pathBuild = new StringBuilder(64);
+        StringBuilder pathBuild = new StringBuilder(64);
 
         for(int i=0; i< m_trackLevels.Count; i++)
         {
-            m_trackLevels[i].Init(m_pathBuild, m_basePath);
+            m_trackLevels[i].Init(pathBuild, m_basePath);
         }
 
         m_lastPlayedPosition = 0;
@@ -336,19 +334,19 @@ public class MusicManagerSong : MonoBehaviour
     /// Levels above the last one are clamped to it; a real change continues from the chunk after
     /// the old level's current one.
     /// </summary>
-    internal void SwitchLevel(int t)
+    internal void SwitchLevel(int level)
     {
-        if (t > m_trackLevels.Count - 1)
+        if (level > m_trackLevels.Count - 1)
         {
-            t = m_trackLevels.Count - 1;
+            level = m_trackLevels.Count - 1;
         }
 
         m_forceChunkPosition = null;
 
-        if (m_currentLevel != t)
+        if (m_currentLevel != level)
         {
             m_forceChunkPosition = m_trackLevels[m_currentLevel].ChunkPosition + 1;
-            m_currentLevel = t;
+            m_currentLevel = level;
         }
     }
 
